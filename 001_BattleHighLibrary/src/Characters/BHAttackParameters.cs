@@ -26,6 +26,11 @@ namespace BattleHighLibrary.Characters
         Trip = 64,
         Throw = 128,
         Projectile = 256,
+        Medium = 512,
+        Overhead = 1024,
+        SpecialLight = 2048,
+        SpecialHeavy = 4096,
+        PushBack = 8192,
     }
 
     /// <summary>
@@ -39,6 +44,11 @@ namespace BattleHighLibrary.Characters
         Middle = 8,
         High = 16,
         Unblockable = 32,
+        Ground = 64,
+        GroundProjectile = 128,
+        Self = 256,
+        Air = 512,
+        AirProjectile = 1024,
     }
 
     public enum BHFighterElement
