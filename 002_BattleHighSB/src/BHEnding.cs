@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using BattleHighSB.Characters;
-using BattleHighSB.StageData;
+using BattleHighSB.Menu;
 using Flash2XNA;
 using BattleHighLibraryTwo;
 

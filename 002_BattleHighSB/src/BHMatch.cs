@@ -1159,7 +1159,7 @@ namespace BattleHighSB
                         if (fighters[((observer.controllingCharPlayerOne) ? 0 : 1)].fsm.State == STATE_MATCH_INTRO)
                             fighters[((observer.controllingCharPlayerOne) ? 0 : 1)].Energy += 10;
                         //Keep Khi's Final Challenge at Max Level always
-                        if (observer.controllingCharExtras.CharIndex == (int)BHCharSelect.Chars.K)
+                        if (observer.controllingCharExtras.CharIndex == BHCharSelect.KHAI_INDEX)
                             observer.UpdateKhaiFinal(ref fighters[((observer.controllingCharPlayerOne) ? 0 : 1)]);
                     }
                 }

@@ -97,7 +97,7 @@ namespace BattleHighSB
             timer = 1.0f;
             curBHTimer.tag = 0;
             // Restore the Timestep to normal
-            Game.TargetElapsedTime = BHMatch.timeSpanDefault;
+            Game.TargetElapsedTime = timeSpanDefault;
             // In single-player mode the player wins only if every section has zero health or
             // below.
             if (playerNumber == 1)
@@ -262,7 +262,7 @@ namespace BattleHighSB
 
         public override void enterRoundEnd()
         {
-            fsm.ChangeState(BHMatch.BHStates.RoundWin);
+            fsm.ChangeState(STATE_MATCH_END);
         }
         public override void Reset()
         {
@@ -339,7 +339,7 @@ namespace BattleHighSB
         public override bool TestAttackInStage(int index, BHAttackParameters atk, ref Rectangle hitBox)
         {
             // Unblockable attacks never strike the car, so they pass through the sections.
-            if (atk.Strength == AttackStrength.Unblockable)
+            if (atk.Target == BHAttackTargets.Unblockable)
             {
                 return false;
             }
@@ -359,9 +359,9 @@ namespace BattleHighSB
                     // and plays a sound, but it does no damage and adds no score or combo.
                     CarHit(ref atk, index, stageIndex, carHealth[stageIndex] > 0);
 
-                    if (atk.Strength != AttackStrength.PushBack)
+                    if (atk.Strength != BHAttackStrength.PushBack)
                     {
-                        fighters[index].attackState = AttackState.BlockSuccess;
+                        fighters[index].attackState = 3;
                         // The freeze length grows with damage; for example, 50 damage freezes the
                         // attacker for 0.05 seconds.
                         fighters[index].freeze = atk.DamItems.Damage * 0.001f;
@@ -397,9 +397,9 @@ namespace BattleHighSB
             {
                 curMessage = string.Empty;
                 // Ready, Set, GO! has ended
-                if (fsm.State == BHMatch.BHStates.RoundsIntroWait)
+                if (fsm.State == STATE_ROUND_INTRO)
                 {
-                    this.fsm.ChangeState(BHMatch.BHStates.RoundBegin);
+                    this.fsm.ChangeState(STATE_GAMEPLAY);
                 }
             }
             else

@@ -108,14 +108,14 @@ namespace BattleHighSB
 
         /// <summary>
         /// This releases this component's own input and, when startMatch is set, moves the state
-        /// machine to StartMatch.
+        /// machine to the match intro.
         /// </summary>
         public void Destroy(bool startMatch)
         {
             input.Dispose();
             base.Dispose(true);
             if (startMatch)
-                fsm.ChangeState((byte)BHFiniteStateMachine.GameStates.StartMatch);
+                fsm.ChangeState(BHMatch.STATE_MATCH_INTRO);
         }
 
         public override void Draw(GameTime gameTime)

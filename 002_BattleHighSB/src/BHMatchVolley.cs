@@ -5,10 +5,8 @@ using Microsoft.Xna.Framework.Graphics;
 using BattleHighLibrary;
 using BattleHighLibrary.Characters;
 using BattleHighSB.Characters;
-using BattleHighSB.Stages;
 using System;
 using BattleHighSB.Menu;
-using BattleHighLibrary.Netcode;
 
 namespace BattleHighSB
 {
@@ -93,8 +91,8 @@ namespace BattleHighSB
 
       atk = new BHAttackParameters();
       atk.ID = 3000;
-      atk.Strength = BHAttackStrength.H;
-      atk.Target = BHAttackTargets.P_ALL;
+      atk.Strength = BHAttackStrength.Heavy;
+      atk.Target = BHAttackTargets.Unblockable;
 
       atk.ID = 9999;
       atk.DamItems = new BHDamageParameters();
@@ -463,7 +461,7 @@ namespace BattleHighSB
     /// </summary>
     public override bool TestAttackInStage(int index, BHAttackParameters atk, ref Rectangle hitBox)
     {
-      if (atk.Strength == BHAttackStrength.UNBLOCKABLE)
+      if (atk.Target == BHAttackTargets.Unblockable)
         return false;
 
       int rectInt = -1;

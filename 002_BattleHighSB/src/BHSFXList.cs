@@ -105,7 +105,7 @@ namespace BattleHighSB
         
         }
 
-        public static void AddSFXInstance(ref List<SoundEffectInstance> sfxList, SoundEffect sfx, float vol, float pitch, float pan)
+        public static void AddSFXInstance(ref List<SoundEffectInstance> sfxList, SoundEffect sfx, float vol, float pitch = 0, float pan = 0)
         {
             SoundEffectInstance newSFXInstance = sfx.CreateInstance(); 
             newSFXInstance.Volume = vol;

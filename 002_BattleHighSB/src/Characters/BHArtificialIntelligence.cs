@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework;
 
 using BattleHighLibrary.Helpers;
 
-using BattleHighSB.Characters.StateMachine;
 using BattleHighSB.Menu;
 
 namespace BattleHighSB.Characters

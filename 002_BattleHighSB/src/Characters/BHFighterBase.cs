@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Content;
 using BattleHighLibrary;
 using BattleHighLibrary.Characters;
 using BattleHighLibrary.Animation;
-using BattleHighLibrary.Collision;
 using BattleHighLibraryTwo;
 using BattleHighSB.Menu;
 
@@ -93,11 +92,11 @@ namespace BattleHighSB.Characters
         public const float MAIN_LANGING_Y = 324.0f;
         public static readonly Dictionary<BHFighterElement, Color> ElementColorDict = new Dictionary<BHFighterElement, Color>
         { 
-            {BHFighterElement.Earth, Color.Gold},
+            {BHFighterElement.Rock, Color.Gold},
             {BHFighterElement.Fire, Color.Red},
             {BHFighterElement.Lightning, Color.Blue},
             {BHFighterElement.Water, Color.Cyan},
-            {BHFighterElement.Wind, Color.Green}
+            {BHFighterElement.Air, Color.Green}
         };
         #endregion
 
@@ -1590,8 +1589,8 @@ namespace BattleHighSB.Characters
         {
             freeze = DEF_FREEZE;
             // Hit-stop: the victim always freezes; the attacker freezes too unless the attack is
-            // light Attack strength.
-            if (currentHitAttack.Strength != BHAttackStrength.Attack)
+            // Light strength.
+            if (currentHitAttack.Strength != BHAttackStrength.Light)
             {
                 opponent.freeze = DEF_FREEZE;
             }
@@ -1648,16 +1647,16 @@ namespace BattleHighSB.Characters
         public virtual void EnterHitGround(string highAnim, string lowAnim, int next)
         {
             freeze = DEF_FREEZE;
-            if (currentHitAttack.Strength != BHAttackStrength.Attack)
+            if (currentHitAttack.Strength != BHAttackStrength.Light)
             {
                 opponent.freeze = DEF_FREEZE;
             }
-            // This unconditional line makes the Attack-strength check above have no effect; on
+            // This unconditional line makes the Light-strength check above have no effect; on
             // ground hits the attacker always freezes.
             opponent.freeze = DEF_FREEZE;
             
             blockState = 0;
-            if (currentHitAttack.Target == BHAttackTargets.Upper)
+            if (currentHitAttack.Target == BHAttackTargets.High)
             {
                 PlayAnimation(highAnim);
             }
@@ -2208,8 +2207,8 @@ namespace BattleHighSB.Characters
 
         public virtual void UpdateAttack(BHAttackParameters atk)
         {
-            // Ultra and Overhead attacks cannot be cancelled into an interrupt dash or a special.
-            if (atk.Strength != BHAttackStrength.Ultra && atk.Strength != BHAttackStrength.Overhead)
+            // Super and Overhead attacks cannot be cancelled into an interrupt dash or a special.
+            if (atk.Strength != BHAttackStrength.Super && atk.Strength != BHAttackStrength.Overhead)
             {
                 if (CheckForIntDash())
                 {
@@ -2372,15 +2371,15 @@ namespace BattleHighSB.Characters
             }
             else
             {
-                // Block test per target: a Lower attack counts as blocked-against when blockState
+                // Block test per target: a Low attack counts as blocked-against when blockState
                 // is even (0 or 2, so only crouch-guard 1 stops it); Overhead connects when
                 // blockState is 0 or 1, so only standing guard 2 stops it; None never connects;
-                // All always connects; anything else connects only when blockState is 0. A true
+                // Unblockable always connects; anything else connects only when blockState is 0. A true
                 // result means the attack lands, which is why true calls HitByAttack.
-                bool opponentBlocking = atk.Target == BHAttackTargets.Lower ? opponent.blockState % 2 == 0 :
+                bool opponentBlocking = atk.Target == BHAttackTargets.Low ? opponent.blockState % 2 == 0 :
                            (atk.Target == BHAttackTargets.Overhead ? opponent.blockState <= 1 :
                            (atk.Target == BHAttackTargets.None ? false :
-                           (atk.Target == BHAttackTargets.All ? true : opponent.blockState == 0)));
+                           (atk.Target == BHAttackTargets.Unblockable ? true : opponent.blockState == 0)));
 
                 if (opponentBlocking)
                 {
@@ -2391,9 +2390,9 @@ namespace BattleHighSB.Characters
                     opponent.BlockAttack(atk);
                 }
 
-                // Any non-Attack strength that connects or is blocked sets attackState 3, which
+                // Any non-Light strength that connects or is blocked sets attackState 3, which
                 // UpdateAttack treats as a cancel window into special moves.
-                if (atk.Strength != BHAttackStrength.Attack)
+                if (atk.Strength != BHAttackStrength.Light)
                 {
                     attackState = 3;
                 }
@@ -2415,19 +2414,19 @@ namespace BattleHighSB.Characters
             Color hitParticleColor = new Color(5, 5, 90, 255);
             switch (atk.Target)
             {
-                case BHAttackTargets.Lower:
+                case BHAttackTargets.Low:
                     {
                         hitParticlePosition = this.Position;
                         break;
                     }
                 case BHAttackTargets.Middle:
-                case BHAttackTargets.All:
+                case BHAttackTargets.Unblockable:
                     {
                         hitParticlePosition = new Vector2(boundingBox.Center.X, boundingBox.Center.Y);
                         break;
                     }
                 case BHAttackTargets.Overhead:
-                case BHAttackTargets.Upper:
+                case BHAttackTargets.High:
                     {
                         hitParticlePosition = new Vector2(boundingBox.Center.X, (float)boundingBox.Top);
                         break;
@@ -2435,7 +2434,7 @@ namespace BattleHighSB.Characters
             }
             switch (atk.Strength)
             {
-                case BHAttackStrength.Ultra:
+                case BHAttackStrength.Super:
                     {
                         hitParticleColor = new Color(5, 25, 65);
                         BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks["ATK3"],
@@ -2444,14 +2443,14 @@ namespace BattleHighSB.Characters
                     }
                 case BHAttackStrength.Medium:
                 case BHAttackStrength.Launch:
-                case BHAttackStrength.Sweep:
+                case BHAttackStrength.Trip:
                     {
                         hitParticleColor = new Color(60, 30, 5);
                         BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks["ATK3"],
                             BHSaveLoad.GameData.SFXVol / 100.0f, -0.5f, Match.DeterminePanning(ref Position));
                         break;
                     }
-                case BHAttackStrength.High:
+                case BHAttackStrength.Heavy:
                     {
                         hitParticleColor = new Color(50, 40, 5);
                         BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks["ATK3"],
@@ -2459,7 +2458,7 @@ namespace BattleHighSB.Characters
                         break;
                     }
                 case BHAttackStrength.Overhead:
-                case BHAttackStrength.Attack:
+                case BHAttackStrength.Light:
                     {
                         hitParticleColor = new Color(5, 25, 65);
                         BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks["ATK3"],
@@ -2493,7 +2492,7 @@ namespace BattleHighSB.Characters
 
             BHComboCounter.ChallengeComboList.Add(atk.ID);
             animRate = atk.DamItems.DelayT;
-            if (atk.Strength == BHAttackStrength.Sweep)
+            if (atk.Strength == BHAttackStrength.Trip)
             {
                 fsm.ChangeState(STATE_TRIPPED);
             }
@@ -2569,7 +2568,7 @@ namespace BattleHighSB.Characters
             //if the character is in the corner
             if (Position.X == BHMatch.CHARACTER_BOUNDS.Left || Position.X == BHMatch.CHARACTER_BOUNDS.Right || cornered)
             {
-                if (atk.Strength != BHAttackStrength.Attack && opponent.grounded > 0)
+                if (atk.Strength != BHAttackStrength.Light && opponent.grounded > 0)
                 {
                     opponent.speed.X = parameters.PshBck * -opponent.side;
                     if (grounded > 0)
@@ -2604,19 +2603,19 @@ namespace BattleHighSB.Characters
             Color hitParticleColor = new Color(10, 7, 0, 192);
             switch (atk.Target)
             {
-                case BHAttackTargets.Lower:
+                case BHAttackTargets.Low:
                     {
                         hitParticlePosition = this.Position;
                         break;
                     }
                 case BHAttackTargets.Middle:
-                case BHAttackTargets.All:
+                case BHAttackTargets.Unblockable:
                     {
                         hitParticlePosition = new Vector2(boundingBox.Center.X, boundingBox.Center.Y);
                         break;
                     }
                 case BHAttackTargets.Overhead:
-                case BHAttackTargets.Upper:
+                case BHAttackTargets.High:
                     {
                         hitParticlePosition = new Vector2(boundingBox.Center.X, (float)boundingBox.Top);
                         break;

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using BattleHighSB.Characters;
-using BattleHighSB.Animation;
 using System.Linq;
 using Microsoft.Xna.Framework.GamerServices;
 
@@ -66,7 +65,10 @@ namespace BattleHighSB.Menu
             }
             input.Update(gameTime);
             // While a backstory or ending is open, that component takes the input and the list
-            // stays still.
+            // stays still. MonoGame's Dispose raises no Disposed event, so a screen that has
+            // removed itself is noticed here.
+            if (ending != null && !Game.Components.Contains(ending))
+                endingDisposed(ending, System.EventArgs.Empty);
             if (ending != null)
                 return;
             if (input.CheckGamePadPress(Buttons.B) || input.CheckGamePadPress(Buttons.Back))
@@ -123,7 +125,6 @@ namespace BattleHighSB.Menu
                         ending = new BHBackstory(sb, Game, input, (_jVal.Replace(".", "")));
                         // The handler clears ending, so the list takes input again once that
                         // screen is closed.
-                        ending.Disposed += new System.EventHandler<System.EventArgs>(endingDisposed);
                         Game.Components.Add(ending);
                     }
                 }
@@ -134,7 +135,6 @@ namespace BattleHighSB.Menu
                     if (input.CheckGamePadPress(Buttons.Start) || input.CheckGamePadPress(Buttons.A))
                     {
                         ending = new BHEnding(Game, jVal.Replace(".", ""), true);
-                        ending.Disposed += new System.EventHandler<System.EventArgs>(endingDisposed);
                         Game.Components.Add(ending);
                     }
                 }

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Storage;
 using BattleHighSB.Characters;
-using BattleHighSB.StageData;
 
 namespace BattleHighSB.Menu
 {
@@ -200,7 +199,7 @@ namespace BattleHighSB.Menu
             sb.Draw(
                 BHMainMenu.selections,
                 new Vector2(640, 50),
-                BHMainMenu.ModesRects[(int)BHModeType.MiniGame],
+                BHMainMenu.ModesRects[(int)BHModeType.Extracurriculars],
                 Color.White,
                 0,
                 new Vector2(BHMainMenu.selections.Width / 2F, 0),

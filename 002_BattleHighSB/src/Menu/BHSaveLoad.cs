@@ -15,6 +15,11 @@ namespace BattleHighSB.Menu
     {
         public const float Version = 1f;
 
+        /// <summary>
+        /// Indexes into each character's StoryData row; the last two unlock palettes.
+        /// </summary>
+        public enum CharMemories { Victory, HardVictory, NoContinueVictory }
+
         //Public BHGameData
         public static BHGameData GameData;
         

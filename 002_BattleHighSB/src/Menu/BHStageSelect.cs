@@ -154,8 +154,8 @@ namespace BattleHighSB.Menu
                                 stageList.CurrentChoice == 1)
                             {
                                 BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Buzz, BHSaveLoad.GameData.SFXVol / 100.0f, 0, 0);
-                                    new BHDemoReminder(Game, new Vector2(BHRoot.GAME_WINDOW_WIDTH / 2.0f - BHDemoReminder.DemoTexture.Width / 2.0f, 0), 
-                                                              new Vector2(BHRoot.GAME_WINDOW_WIDTH / 2.0f - BHDemoReminder.DemoTexture.Width / 2.0f, 200.0f), 
+                                    new BHDemoReminder(Game, new Vector2(BHRoot.RECT_GAME_WINDOW.Width / 2.0f - BHDemoReminder.DemoTexture.Width / 2.0f, 0), 
+                                                              new Vector2(BHRoot.RECT_GAME_WINDOW.Width / 2.0f - BHDemoReminder.DemoTexture.Width / 2.0f, 200.0f), 
                                                               5.25f);
                                 return;
                             }
@@ -241,7 +241,7 @@ namespace BattleHighSB.Menu
                                    new Vector2(BHRoot.RECT_TITLE_SAFE.Center.X, 160), Color.White, 0,
                                    BHRoot.fontLarge.MeasureString(Stages[stageList.CurrentChoice].Name) * 0.5f, 1, SpriteEffects.None, 0);
 
-            spriteBatch.Draw(BHMainMenu.selections, new Vector2(BHRoot.GAME_WINDOW_WIDTH / 2.0f, 50), BHMainMenu.ModesRects[7], Color.White,
+            spriteBatch.Draw(BHMainMenu.selections, new Vector2(BHRoot.RECT_GAME_WINDOW.Width / 2.0f, 50), BHMainMenu.ModesRects[7], Color.White,
                              0, new Vector2(BHMainMenu.selections.Width * 0.5f, 0), 1, SpriteEffects.None, 0);
             spriteBatch.End();
 

@@ -8,10 +8,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using BattleHighLibrary;
-using BattleHighLibrary.FighterLogic;
-using BattleHighLibrary.StatusLogic;
 using BattleHighSB.Characters;
-using BattleHighLibrary.Characters.Fighters;
 
 
 namespace BattleHighSB.Menu
@@ -190,17 +187,17 @@ namespace BattleHighSB.Menu
             {
                 // For the second fighter, every element is mirrored across the screen width. For
                 // example, with a 1280 px window, "WINNER" moves from x = 924 to 356.
-                this.winnerRealPos.X = BHRoot.GAME_WINDOW_WIDTH - this.winnerRealPos.X;
+                this.winnerRealPos.X = BHRoot.RECT_GAME_WINDOW.Width - this.winnerRealPos.X;
                 this.winnerMidPos.X = this.winnerRealPos.X;
                 this.winnerStartPos.X = this.winnerRealPos.X;
 
-                this.charNameStartPos.X = BHRoot.GAME_WINDOW_WIDTH - this.charNameStartPos.X;
+                this.charNameStartPos.X = BHRoot.RECT_GAME_WINDOW.Width - this.charNameStartPos.X;
                 this.charNameEndPos.X = this.charNameStartPos.X;
                 this.charNameRealPos.X = this.charNameEndPos.X;
 
                 // Mirror the box by its far edge, not its left edge, so it keeps its width: the
                 // new x is width - 266 - 882.
-                this.quoteBoxRect.X = BHRoot.GAME_WINDOW_WIDTH - this.quoteBoxRect.X - this.quoteBoxRect.Width;
+                this.quoteBoxRect.X = BHRoot.RECT_GAME_WINDOW.Width - this.quoteBoxRect.X - this.quoteBoxRect.Width;
 
                 this.quotePosition.X = this.quoteBoxRect.X + 19;
 

@@ -4,8 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using BattleHighSB.Characters;
-using BattleHighSB.Stages;
-using BattleHighSB.Music;
 using BattleHighLibrary;
 using BattleHighLibraryTwo;
 
@@ -162,6 +160,15 @@ namespace BattleHighSB.Menu
 		}
 
 		
+		/// <summary>
+		/// Starts the run again after a continue: the loader takes the character picked next and
+		/// resets the progress for it.
+		/// </summary>
+		public void NewMatch()
+		{
+			controllingCharExtras = null;
+		}
+
 		/// <summary>
 		/// Resets arcade progress (through continue or menu)
 		/// </summary>

@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using BattleHighLibrary;
 using BattleHighLibrary.Animation;
 using BattleHighLibrary.Helpers;
-using BattleHighLibrary.Data;
 using BattleHighSB.Characters;
 using BattleHighSB.Match;
 using BattleHighSB.Characters.Individual; 

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 
 using BattleHighLibrary.Animation;
 using BattleHighLibrary.Characters;
-using BattleHighLibrary.Draw;
 
 using BattleHighLibraryTwo;
 

@@ -5,12 +5,10 @@ using Microsoft.Xna.Framework.Graphics;
 
 using BattleHighLibrary.Animation;
 
-using BattleHighLibraryTwo.ArtificialIntelligence;
 
 using BattleHighLibrary.Characters;
 using BattleHighLibraryTwo;
 
-using BattleHighLibrary.Collision;
 
 namespace BattleHighSB.Characters.Individual
 {

@@ -708,7 +708,7 @@ namespace BattleHighSB.Characters.Individual
             // the first knee's jump update from running after the state change.
             if (animCurrentFrame > 8)
             {
-                if (input.testBtnQueue(InputButtons.LowKick) || input.testBtnQueue(InputButtons.HighKick))
+                if (input.testBtnQueue((int)BHInputButtons.LKick, 0) || input.testBtnQueue((int)BHInputButtons.HKick, 0))
                 {
                     fsm.ChangeState(STATE_JUMP_KNEE_TWO);
                     return;
@@ -768,7 +768,7 @@ namespace BattleHighSB.Characters.Individual
             // below. It needs the super token, which is used up here.
             if (SuperToken && Input.testDirQueueAlt(SUPER_MOVE_INPUT, 8))
             {
-                if (Input.testBtnQueue(InputButtons.HighKick) || Input.testBtnQueue(InputButtons.LowKick))
+                if (Input.testBtnQueue((int)BHInputButtons.HKick, 0) || Input.testBtnQueue((int)BHInputButtons.LKick, 0))
                 {
                     // Match.activateSuper records which fighter started the super.
                     Match.activateSuper = (byte)FighterIndex;
@@ -790,14 +790,14 @@ namespace BattleHighSB.Characters.Individual
                 // still come out while it is on screen.
                 if (!this.Projectiles[0].Active)
                 {
-                    if (Input.testBtnQueue(InputButtons.LowPunch))
+                    if (Input.testBtnQueue((int)BHInputButtons.LPunch, 0))
                     {
                         fsm.ChangeState(STATE_UPPERCUT_LIGHT);
                         Input.cleanBtnQueue();
                         Input.cleanDirQueue();
                         return true;
                     }
-                    else if (Input.testBtnQueue(InputButtons.HeavyPunch))
+                    else if (Input.testBtnQueue((int)BHInputButtons.HPunch, 0))
                     {
                         fsm.ChangeState(STATE_UPPERCUT_HEAVY);
                         Input.cleanBtnQueue();
@@ -806,14 +806,14 @@ namespace BattleHighSB.Characters.Individual
                     }
                 }
 
-                if (Input.testBtnQueue(InputButtons.LowKick))
+                if (Input.testBtnQueue((int)BHInputButtons.LKick, 0))
                 {
                     fsm.ChangeState(STATE_JUMP_KNEE_ONE_LIGHT);
                     Input.cleanBtnQueue();
                     Input.cleanDirQueue();
                     return true;
                 }
-                else if (input.testBtnQueue(InputButtons.HighKick))
+                else if (input.testBtnQueue((int)BHInputButtons.HKick, 0))
                 {
                     fsm.ChangeState(STATE_JUMP_KNEE_ONE_HEAVY);
                     Input.cleanBtnQueue();
@@ -835,14 +835,14 @@ namespace BattleHighSB.Characters.Individual
             // the air.
             if (input.testDirQueue(BHMatchInput.QCB, 2))
             {
-                if (input.testBtnQueue(InputButtons.LowPunch))
+                if (input.testBtnQueue((int)BHInputButtons.LPunch, 0))
                 {
                     fsm.ChangeState(STATE_DROP_ELBOW_LIGHT);
                     input.cleanBtnQueue();
                     input.cleanDirQueue();
                     return true;
                 }
-                else if (input.testBtnQueue(InputButtons.HeavyPunch))
+                else if (input.testBtnQueue((int)BHInputButtons.HPunch, 0))
                 {
                     fsm.ChangeState(STATE_DROP_ELBOW_HEAVY);
                     input.cleanBtnQueue();

@@ -226,26 +226,26 @@ namespace BattleHighSB.Characters.Individual
         protected override void BuildFSM()
         {
             #region idle, movement
-            fsm.AddState((int)(States.Stand), "EnterIdle", new object[] { "crys_stance", 1f }, "ExitIdle", null, "UpdateIdle", null);
-            fsm.AddState((int)(States.StandFreeze), "EnterIdle", new object[] { "crys_stance", 1f }, "", null, "UpdateIdleFreeze", null);
+            fsm.AddState(STATE_IDLE, "EnterIdle", new object[] { "crys_stance", 1f }, "ExitIdle", null, "UpdateIdle", null);
+            fsm.AddState(STATE_IDLE_FREEZE, "EnterIdle", new object[] { "crys_stance", 1f }, "", null, "UpdateIdleFreeze", null);
 
-            fsm.AddState((int)(States.Advance), "EnterAdvance", new object[] { "crys_walk_forward", 1f }, "ExitWalk", null, "UpdateWalk", null);
-            fsm.AddState((int)(States.Retreat), "EnterRetreat", new object[] { "crys_walk_backward", 1f }, "ExitWalk", null, "UpdateWalk", null);
+            fsm.AddState(STATE_ADVANCE, "EnterAdvance", new object[] { "crys_walk_forward", 1f }, "ExitWalk", null, "UpdateWalk", null);
+            fsm.AddState(STATE_RETREAT, "EnterRetreat", new object[] { "crys_walk_backward", 1f }, "ExitWalk", null, "UpdateWalk", null);
 
             //jump
-            fsm.AddState((int)(States.VerticalJump), "EnterVerticalJump", new object[] { "crys_jump_up", 1.5f }, "", null, "UpdateJump", new object[] { "cry_jump_down" });
-            fsm.AddState((int)(States.AdvanceJump), "EnterAdvanceJump", new object[] { "crys_jump_forward", 1.5f }, "", null, "UpdateJump", new object[] { "cry_jump_down" });
-            fsm.AddState((int)(States.RetreatJump), "EnterRetreatJump", new object[] { "crys_jump_backward", 1.5f }, "", null, "UpdateJump", new object[] { "cry_jump_down" });
+            fsm.AddState(STATE_JMP, "EnterVerticalJump", new object[] { "crys_jump_up", 1.5f }, "", null, "UpdateJump", new object[] { "cry_jump_down" });
+            fsm.AddState(STATE_JMP_ADVANCE, "EnterAdvanceJump", new object[] { "crys_jump_forward", 1.5f }, "", null, "UpdateJump", new object[] { "cry_jump_down" });
+            fsm.AddState(STATE_JMP_RETREAT, "EnterRetreatJump", new object[] { "crys_jump_backward", 1.5f }, "", null, "UpdateJump", new object[] { "cry_jump_down" });
 
-            fsm.AddState((int)(States.AdvanceDash), "EnterAdvanceDash", new object[] { "crys_dash_forward", 2f }, "", null, "UpdateDash", null);
-            fsm.AddState((int)(States.RetreatDash), "EnterRetreatDash", new object[] { "crys_dash_backward", 2f }, "", null, "UpdateDash", null);
+            fsm.AddState(STATE_DASH_ADVANCE, "EnterAdvanceDash", new object[] { "crys_dash_forward", 2f }, "", null, "UpdateDash", null);
+            fsm.AddState(STATE_DASH_RETREAT, "EnterRetreatDash", new object[] { "crys_dash_backward", 2f }, "", null, "UpdateDash", null);
 
-            fsm.AddState((int)(States.IntermediateAdvanceDash), "EnterIntAdvanceDash", new object[] { "crys_dash_forward", 2f }, "ExitIntDash", null, "UpdateIntDash", new object[] { "crys_jump_down" });
-            fsm.AddState((int)(States.IntermediateRetreatDash), "EnterIntRetreatDash", new object[] { "crys_dash_backward", 2f }, "ExitIntDash", null, "UpdateIntDash", new object[] { "crys_jump_down" });
+            fsm.AddState(STATE_INT_DASH_ADVANCE, "EnterIntAdvanceDash", new object[] { "crys_dash_forward", 2f }, "ExitIntDash", null, "UpdateIntDash", new object[] { "crys_jump_down" });
+            fsm.AddState(STATE_INT_DASH_RETREAT, "EnterIntRetreatDash", new object[] { "crys_dash_backward", 2f }, "ExitIntDash", null, "UpdateIntDash", new object[] { "crys_jump_down" });
 
-            fsm.AddState((int)(States.Crouch), "EnterCrouch", new object[] { "crys_crouch", 1f }, "", null, "UpdateCrouch", null);
-            fsm.AddState((int)(States.CrouchDown), "EnterCrouchDown", new object[] { "crys_crouch_down", 2f }, "ExitCrouchTransition", null, "UpdateCrouch", null);
-            fsm.AddState((int)(States.CrouchUp), "EnterCrouchUp", new object[] { "crys_crouch_up", 2f }, "ExitCrouchTransition", null, "StandingAttackCheck", null);
+            fsm.AddState(STATE_CROUCH, "EnterCrouch", new object[] { "crys_crouch", 1f }, "", null, "UpdateCrouch", null);
+            fsm.AddState(STATE_CROUCH_ENTER, "EnterCrouchDown", new object[] { "crys_crouch_down", 2f }, "ExitCrouchTransition", null, "UpdateCrouch", null);
+            fsm.AddState(STATE_CROUCH_EXIT, "EnterCrouchUp", new object[] { "crys_crouch_up", 2f }, "ExitCrouchTransition", null, "StandingAttackCheck", null);
             #endregion
 
 
@@ -253,80 +253,80 @@ namespace BattleHighSB.Characters.Individual
 
             // STANDING aTTACKS
 
-            fsm.AddState((int)States.StandAttackLight, "EnterAttack", new object[] { "crys_stand_LP", 3f, (int)States.Stand }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex((int)States.StandAttackLight) });
-            fsm.AddState((int)States.StandAttackMedium, "EnterAttack", new object[] { "crys_stand_HP", 2f, (int)States.Stand }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex((int)States.StandAttackMedium) });
-            fsm.AddState((int)States.StandAttackFuryLight, "EnterAttack", new object[] { "crys_stand_LK", 5f, (int)States.Stand }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex((int)States.StandAttackFuryLight) });
-            fsm.AddState((int)States.StandAttackFuryHeavy, "EnterAttack", new object[] { "crys_stand_HK", 1.5f, (int)States.Stand }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex((int)States.StandAttackFuryHeavy) });
+            fsm.AddState(STATE_ATK_STAND_LP, "EnterAttack", new object[] { "crys_stand_LP", 3f, STATE_IDLE }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_ATK_STAND_LP) });
+            fsm.AddState(STATE_ATK_STAND_HP, "EnterAttack", new object[] { "crys_stand_HP", 2f, STATE_IDLE }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_ATK_STAND_HP) });
+            fsm.AddState(STATE_ATK_STAND_LK, "EnterAttack", new object[] { "crys_stand_LK", 5f, STATE_IDLE }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_ATK_STAND_LK) });
+            fsm.AddState(STATE_ATK_STAND_HK, "EnterAttack", new object[] { "crys_stand_HK", 1.5f, STATE_IDLE }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_ATK_STAND_HK) });
 
 
 
 
             // CROUCHING AND DASH ATTACKS
 
-            fsm.AddState((int)States.CrouchAttackLight, "EnterAttack", new object[] { "crys_crouch_LP", 3f, (int)States.Crouch }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex((int)States.CrouchAttackLight) });
+            fsm.AddState(STATE_ATK_CROUCH_LP, "EnterAttack", new object[] { "crys_crouch_LP", 3f, STATE_CROUCH }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_ATK_CROUCH_LP) });
 
-            fsm.AddState((int)States.CrouchAttackFuryLight, "EnterAttack", new object[] { "crys_crouch_LK", 3f, (int)States.Crouch }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex((int)States.CrouchAttackFuryLight) });
-            fsm.AddState((int)States.CrouchAttackFuryMedium, "EnterAttack", new object[] { "crys_crouch_HP", 1.6f, (int)States.Crouch }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex((int)States.CrouchAttackFuryMedium) });
-            fsm.AddState((int)States.CrouchAttackFuryHeavy, "EnterAttack", new object[] { "crys_crouch_HK", 3f, (int)States.Crouch }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex((int)States.CrouchAttackFuryHeavy) });
+            fsm.AddState(STATE_ATK_CROUCH_LK, "EnterAttack", new object[] { "crys_crouch_LK", 3f, STATE_CROUCH }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_ATK_CROUCH_LK) });
+            fsm.AddState(STATE_ATK_CROUCH_HP, "EnterAttack", new object[] { "crys_crouch_HP", 1.6f, STATE_CROUCH }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_ATK_CROUCH_HP) });
+            fsm.AddState(STATE_ATK_CROUCH_HK, "EnterAttack", new object[] { "crys_crouch_HK", 3f, STATE_CROUCH }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_ATK_CROUCH_HK) });
 
 
-            fsm.AddState((int)States.AirAttackHeavy, "EnterAttack", new object[] { "crys_jump_HK", 3f, -2 }, "ExitAttack", null, "UpdateJumpAttack", new object[] { Parameters.GetAttackIndex((int)States.AirAttackHeavy) });
-            fsm.AddState((int)States.AirAttackFuryLight, "EnterAttack", new object[] { "crys_jump_LK", 2f, -2 }, "ExitAttack", null, "UpdateJumpAttack", new object[] { Parameters.GetAttackIndex((int)States.AirAttackFuryLight) });
-            fsm.AddState((int)States.AirAttackLight, "EnterAttack", new object[] { "crys_jump_LP", 2f, -2 }, "ExitAttack", null, "UpdateJumpAttack", new object[] { Parameters.GetAttackIndex((int)States.AirAttackLight) });
+            fsm.AddState(STATE_ATK_JUMP_HK, "EnterAttack", new object[] { "crys_jump_HK", 3f, -2 }, "ExitAttack", null, "UpdateJumpAttack", new object[] { Parameters.GetAttackIndex(STATE_ATK_JUMP_HK) });
+            fsm.AddState(STATE_ATK_JUMP_LK, "EnterAttack", new object[] { "crys_jump_LK", 2f, -2 }, "ExitAttack", null, "UpdateJumpAttack", new object[] { Parameters.GetAttackIndex(STATE_ATK_JUMP_LK) });
+            fsm.AddState(STATE_ATK_JUMP_LP, "EnterAttack", new object[] { "crys_jump_LP", 2f, -2 }, "ExitAttack", null, "UpdateJumpAttack", new object[] { Parameters.GetAttackIndex(STATE_ATK_JUMP_LP) });
 
-            fsm.AddState((int)States.AirAttackMedium, "EnterAttack", new object[] { "crys_jump_HP", 2f, -2 }, "ExitAttack", null, "UpdateJumpAttack", new object[] { Parameters.GetAttackIndex((int)States.AirAttackMedium) });
+            fsm.AddState(STATE_ATK_JUMP_HP, "EnterAttack", new object[] { "crys_jump_HP", 2f, -2 }, "ExitAttack", null, "UpdateJumpAttack", new object[] { Parameters.GetAttackIndex(STATE_ATK_JUMP_HP) });
 
-            fsm.AddState(STATE_ANTI_AIR_LIGHT, "EnterAttack", new object[] { "crys_anti_air", 2f, (int)States.Stand }, "ExitAttack", null, "UpdateAntiAir", new object[] { Parameters.GetAttackIndex(STATE_ANTI_AIR_LIGHT) });
-            fsm.AddState(STATE_ANTI_AIR_HEAVY, "EnterAttack", new object[] { "crys_anti_air", 2f, (int)States.Stand }, "ExitAttack", null, "UpdateAntiAir", new object[] { Parameters.GetAttackIndex(STATE_ANTI_AIR_HEAVY) });
+            fsm.AddState(STATE_ANTI_AIR_LIGHT, "EnterAttack", new object[] { "crys_anti_air", 2f, STATE_IDLE }, "ExitAttack", null, "UpdateAntiAir", new object[] { Parameters.GetAttackIndex(STATE_ANTI_AIR_LIGHT) });
+            fsm.AddState(STATE_ANTI_AIR_HEAVY, "EnterAttack", new object[] { "crys_anti_air", 2f, STATE_IDLE }, "ExitAttack", null, "UpdateAntiAir", new object[] { Parameters.GetAttackIndex(STATE_ANTI_AIR_HEAVY) });
 
-            fsm.AddState(STATE_EXTEND_LIGHT, "EnterAttack", new object[] { "crys_extend_punch", 2f, (int)States.Stand }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_EXTEND_LIGHT) });
-            fsm.AddState(STATE_EXTEND_HEAVY, "EnterAttack", new object[] { "crys_extend_punch", 2f, (int)States.Stand }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_EXTEND_HEAVY) });
+            fsm.AddState(STATE_EXTEND_LIGHT, "EnterAttack", new object[] { "crys_extend_punch", 2f, STATE_IDLE }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_EXTEND_LIGHT) });
+            fsm.AddState(STATE_EXTEND_HEAVY, "EnterAttack", new object[] { "crys_extend_punch", 2f, STATE_IDLE }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_EXTEND_HEAVY) });
 
-            fsm.AddState(STATE_PROJ_LIGHT, "EnterAttack", new object[] { "crys_projectile", 2f, (int)States.Stand }, "ExitAttack", null, "UpdateProj", new object[] { (int)STATE_PROJ_LIGHT, true });
-            fsm.AddState(STATE_PROJ_HEAVY, "EnterAttack", new object[] { "crys_projectile", 2f, (int)States.Stand }, "ExitAttack", null, "UpdateProj", new object[] { (int)STATE_PROJ_HEAVY, false });
+            fsm.AddState(STATE_PROJ_LIGHT, "EnterAttack", new object[] { "crys_projectile", 2f, STATE_IDLE }, "ExitAttack", null, "UpdateProj", new object[] { (int)STATE_PROJ_LIGHT, true });
+            fsm.AddState(STATE_PROJ_HEAVY, "EnterAttack", new object[] { "crys_projectile", 2f, STATE_IDLE }, "ExitAttack", null, "UpdateProj", new object[] { (int)STATE_PROJ_HEAVY, false });
 
-            fsm.AddState(STATE_SUPER_ARMOR, "EnterAttack", new object[] { "crys_super_armor", 2f, (int)States.Stand }, "ExitArmorForm", null, "UpdateArmorForm", null);
-            fsm.AddState(STATE_SUPER_SPIKES, "EnterSuperSpikes", new object[] { "crys_wake_up", 2f, (int)States.Stand },  "ExitAttack", null, "UpdateSuperSpikes", new object[] { Parameters.GetAttackIndex(STATE_SUPER_SPIKES) });
+            fsm.AddState(STATE_SUPER_ARMOR, "EnterAttack", new object[] { "crys_super_armor", 2f, STATE_IDLE }, "ExitArmorForm", null, "UpdateArmorForm", null);
+            fsm.AddState(STATE_SUPER_SPIKES, "EnterSuperSpikes", new object[] { "crys_wake_up", 2f, STATE_IDLE },  "ExitAttack", null, "UpdateSuperSpikes", new object[] { Parameters.GetAttackIndex(STATE_SUPER_SPIKES) });
 
             // BLOCKING
 
-            fsm.AddState((int)States.BlockStand, "EnterBlock", new object[] { "crys_stand_guard_hit", (int)States.Stand }, "ExitBlock", null, "UpdateBlock", new object[] { "crys_stand_guard_hit", "crys_crouch_guard_hit" });
-            fsm.AddState((int)States.BlockCrouch, "EnterBlock", new object[] { "crys_crouch_guard_hit", (int)States.Crouch }, "ExitBlock", null, "UpdateBlock", new object[] { "crys_stand_guard_hit", "crys_crouch_guard_hit" });
+            fsm.AddState(STATE_BLOCK_MID, "EnterBlock", new object[] { "crys_stand_guard_hit", STATE_IDLE }, "ExitBlock", null, "UpdateBlock", new object[] { "crys_stand_guard_hit", "crys_crouch_guard_hit" });
+            fsm.AddState(STATE_BLOCK_LOW, "EnterBlock", new object[] { "crys_crouch_guard_hit", STATE_CROUCH }, "ExitBlock", null, "UpdateBlock", new object[] { "crys_stand_guard_hit", "crys_crouch_guard_hit" });
 
-            fsm.AddState((int)States.HitAir, "EnterHitAir", new object[] { "crys_hit_jump_down" }, "", null, "", null);
-            fsm.AddState((int)States.HitCrouch, "EnterHitGround", new object[] { "crys_hit_crouch", "crys_hit_crouch", (int)States.Crouch }, "ExitHit", null, "", null);
-            fsm.AddState((int)States.HitStand, "EnterHitGround", new object[] { "crys_hit_high", "crys_hit_low", (int)States.Stand }, "ExitHit", null, "", null);
+            fsm.AddState(STATE_HIT_AIR_RECOVER, "EnterHitAir", new object[] { "crys_hit_jump_down" }, "", null, "", null);
+            fsm.AddState(STATE_HIT_CROUCH, "EnterHitGround", new object[] { "crys_hit_crouch", "crys_hit_crouch", STATE_CROUCH }, "ExitHit", null, "", null);
+            fsm.AddState(STATE_HIT_STAND, "EnterHitGround", new object[] { "crys_hit_high", "crys_hit_low", STATE_IDLE }, "ExitHit", null, "", null);
 
-            fsm.AddState((int)States.RecoverStand, "EnterRecover", new object[] { (int)States.Stand }, "", null, "", null);
-            fsm.AddState((int)States.RecoverCrouch, "EnterRecover", new object[] { (int)States.Crouch }, "", null, "", null);
+            fsm.AddState(STATE_RECOVER_STAND, "EnterRecover", new object[] { STATE_IDLE }, "", null, "", null);
+            fsm.AddState(STATE_RECOVER_CROUCH, "EnterRecover", new object[] { STATE_CROUCH }, "", null, "", null);
 
-            fsm.AddState((int)States.RecoverAir, "EnterAirRecover", new object[] { "crys_jump_down" }, "", null, "UpdateJump", new object[] { "cry_jump_down" });
+            fsm.AddState(STATE_RECOVER_AIR, "EnterAirRecover", new object[] { "crys_jump_down" }, "", null, "UpdateJump", new object[] { "cry_jump_down" });
 
             //trip and knockout
-            fsm.AddState((int)States.Trip, "EnterTrip", new object[] { "crys_fall_sweep",3f }, "",null,"",null);
-            fsm.AddState((int)States.FallLand, "EnterFallLand", new object[] { "crys_slam", 2.5f }, "", null, "", null);
-            fsm.AddState((int)States.FallResume, "EnterFall", new object[] { "crys_fall_jump", 2f}, "", null, "UpdateFall", null);
-            fsm.AddState((int)States.GetUp, "EnterGetUp", new object[] { "crys_getup", 2f }, "ExitGetUp", null, "UpdateGetUp", null);
-            fsm.AddState((int)States.Launch, "EnterLaunch", new object[] { "crys_hit_launch", 2.5f}, "", null, "UpdateFall", null);
+            fsm.AddState(STATE_TRIPPED, "EnterTrip", new object[] { "crys_fall_sweep",3f }, "",null,"",null);
+            fsm.AddState(STATE_FALL_LAND, "EnterFallLand", new object[] { "crys_slam", 2.5f }, "", null, "", null);
+            fsm.AddState(STATE_FALLING, "EnterFall", new object[] { "crys_fall_jump", 2f}, "", null, "UpdateFall", null);
+            fsm.AddState(STATE_GETUP, "EnterGetUp", new object[] { "crys_getup", 2f }, "ExitGetUp", null, "UpdateGetUp", null);
+            fsm.AddState(STATE_HIT_LAUNCHED, "EnterLaunch", new object[] { "crys_hit_launch", 2.5f}, "", null, "UpdateFall", null);
             //throws
 
-            fsm.AddState((int)States.ThrowWhiff, "EnterAttack", new object[] { "crys_throw_whiff", 2.25f, (int)States.Stand }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(148) });
+            fsm.AddState(STATE_ATK_THROW_ATTEMPT, "EnterAttack", new object[] { "crys_throw_whiff", 2.25f, STATE_IDLE }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(148) });
 
-            fsm.AddState((int)States.ThrowStart, "EnterThrow", new object[] { "crys_throw_front", "jiro_throw_front_fall", (int)States.FallLand, 2f }, "ExitThrow", new object[] { 50f, (int)States.FallLand }, "UpdateThrow", new object[] { (int)States.ThrowStart });
-            fsm.AddState((int)States.ThrowStartBackThrow, "EnterThrow", new object[] { "crys_throw_back", "jiro_throw_back_fall", (int)States.FallLand, 2f }, "ExitThrow", new object[] { 50f, (int)States.FallLand }, "UpdateThrow", new object[] { (int)States.ThrowStartBackThrow });
+            fsm.AddState(STATE_THROW_FORWARD, "EnterThrow", new object[] { "crys_throw_front", "jiro_throw_front_fall", STATE_FALL_LAND, 2f }, "ExitThrow", new object[] { 50f, STATE_FALL_LAND }, "UpdateThrow", new object[] { STATE_THROW_FORWARD });
+            fsm.AddState(STATE_THROW_BACK, "EnterThrow", new object[] { "crys_throw_back", "jiro_throw_back_fall", STATE_FALL_LAND, 2f }, "ExitThrow", new object[] { 50f, STATE_FALL_LAND }, "UpdateThrow", new object[] { STATE_THROW_BACK });
             fsm.AddState(170, "EnterBeingThrown", null, "ExitBeingThrown", null, "", null);
 
 
             //end states
 
-            fsm.AddState((int)States.LieDown, "EnterLieDown", new object[] { "crys_knock_out" }, "ExitLieDown", null, "UpdateLieDown", null);
-            fsm.AddState((int)States.FallBack, "EnterFallBack", new object[] { "crys_fall_stand", 1.0f }, "", null, "UpdateFallBack", null);
-            fsm.AddState((int)States.TauntStand, "EnterWin", new object[] { "crys_win_pose", 1f, "cry_jump_down" }, "", null, "UpdateWin", new object[] { "crys_win_pose" });
+            fsm.AddState(STATE_LIE_DOWN, "EnterLieDown", new object[] { "crys_knock_out" }, "ExitLieDown", null, "UpdateLieDown", null);
+            fsm.AddState(STATE_HIT_FALL, "EnterFallBack", new object[] { "crys_fall_stand", 1.0f }, "", null, "UpdateFallBack", null);
+            fsm.AddState(STATE_WIN, "EnterWin", new object[] { "crys_win_pose", 1f, "cry_jump_down" }, "", null, "UpdateWin", new object[] { "crys_win_pose" });
 
-            fsm.AddState((int)States.AttackOverhead, "EnterOverhead", new object[] { "crys_overhead", 2f, (int)States.Crouch }, "ExitAttack", null, "UpdateOverhead", new object[] { Parameters.GetAttackIndex(150) });
+            fsm.AddState(STATE_OVERHEAD, "EnterOverhead", new object[] { "crys_overhead", 2f, STATE_CROUCH }, "ExitAttack", null, "UpdateOverhead", new object[] { Parameters.GetAttackIndex(150) });
 
             // The fighter starts frozen in the stance until the match releases her.
-            fsm.ChangeState((int)States.StandFreeze);
+            fsm.ChangeState(STATE_IDLE_FREEZE);
             // Unused attack boxes sit at int.MinValue so they cannot overlap anything on screen.
             attackBoxes = new Rectangle[]{
                 new Rectangle(int.MinValue,int.MinValue,1,1),
@@ -507,7 +507,7 @@ namespace BattleHighSB.Characters.Individual
         /// </summary>
         public void EnterSuperSpikes(string animation, float rate, int nextState)
         {
-            if (opponent.fsm.State == (int)States.FallResume || opponent.fsm.State == (int)States.Launch)
+            if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
             {
                 opponent.canBeHit = true;
             }
@@ -525,7 +525,7 @@ namespace BattleHighSB.Characters.Individual
                 freeze = .152f;
                 opponent.freeze = .152f;
                 attackState = 0;
-                if (opponent.fsm.State == (int)States.FallResume || opponent.fsm.State == (int)States.Launch)
+                if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
                 {
                     opponent.canBeHit = true;
                 }
@@ -710,12 +710,12 @@ namespace BattleHighSB.Characters.Individual
             {
                 switch (fsm.State)
                 {
-                    case ((int)(States.StandAttackLight)):
-                    case ((int)(States.StandAttackMedium)):
-                    case ((int)(States.StandAttackFuryHeavy)):
+                    case (STATE_ATK_STAND_LP):
+                    case (STATE_ATK_STAND_HP):
+                    case (STATE_ATK_STAND_HK):
 
-                    case ((int)(States.CrouchAttackLight)):
-                    case ((int)(States.CrouchAttackFuryMedium)):
+                    case (STATE_ATK_CROUCH_LP):
+                    case (STATE_ATK_CROUCH_HP):
 
                     case (STATE_EXTEND_LIGHT):
                     case (STATE_EXTEND_HEAVY):
@@ -723,9 +723,9 @@ namespace BattleHighSB.Characters.Individual
 
                         ai.opponentState = BHAIOpponentState.AttackHigh;
                         break;
-                    case ((int)(States.StandAttackFuryLight)):
-                    case ((int)(States.CrouchAttackFuryHeavy)):
-                    case ((int)(States.CrouchAttackFuryLight)):
+                    case (STATE_ATK_STAND_LK):
+                    case (STATE_ATK_CROUCH_HK):
+                    case (STATE_ATK_CROUCH_LK):
                         ai.opponentState = BHAIOpponentState.AttackLow;
                         break;
                     case (STATE_ANTI_AIR_LIGHT):

@@ -2,10 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using BattleHighLibrary.Animation;
-using BattleHighSB.ElementSystem;
 using BattleHighSB.Characters;
-using BattleHighSB.Characters.Collision;
-using BattleHighSB.Characters.Particles;
 
 namespace BattleHighSB.Characters.Individual
 {

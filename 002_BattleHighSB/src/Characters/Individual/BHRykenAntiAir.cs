@@ -1,6 +1,5 @@
 using BattleHighLibrary;
 using BattleHighLibrary.Animation;
-using BattleHighSB.Animation;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

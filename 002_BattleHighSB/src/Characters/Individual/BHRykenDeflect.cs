@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using BattleHighLibrary.Animation;
 using BattleHighSB.Menu;
-using BattleHighLibrary.Interfaces;
 
 namespace BattleHighSB.Characters.Individual
 {
