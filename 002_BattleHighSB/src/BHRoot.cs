@@ -129,6 +129,8 @@ namespace BattleHighSB
 
         public BHRoot()
         {
+            // The splash video is read by the Video stand-in's reader, registered before any load.
+            Video.RegisterReader();
 
 
             graphics = new GraphicsDeviceManager(this);
