@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -42,6 +43,121 @@ namespace BattleHigh.Tests
         private static ButtonState Down(Buttons held, Buttons button)
         {
             return (held & button) != 0 ? ButtonState.Pressed : ButtonState.Released;
+        }
+    }
+}
+
+namespace BattleHigh.Tests
+{
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using BattleHighSB;
+    using Microsoft.Xna.Framework.GamerServices;
+
+    /// <summary>
+    /// Starts the real game, steps it frame by frame and presses pad buttons. Saves go to a
+    /// fresh folder. On Dispose the game is closed and the statics it left behind (textures of
+    /// its content managers, the pause menu, flags) are cleared, so the next test starts anew.
+    /// </summary>
+    public sealed class GameRun : IDisposable
+    {
+        public readonly BHRoot Root;
+        public readonly string SaveRoot;
+
+        public GameRun(bool trial = true)
+        {
+            SaveRoot = Path.Combine(Path.GetTempPath(), "bh-tests-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("BATTLEHIGH_SAVE_ROOT", SaveRoot);
+            Guide.SimulateTrialMode = trial;
+            Pad.Release(PlayerIndex.One);
+            Pad.Release(PlayerIndex.Two);
+            Root = new BHRoot();
+            Step(2);
+        }
+
+        public void Step(int frames)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                Root.RunOneFrame();
+            }
+        }
+
+        /// <summary>
+        /// Holds the buttons for two frames, then lets go for two.
+        /// </summary>
+        public void Press(PlayerIndex pad, params Buttons[] buttons)
+        {
+            Pad.Hold(pad, buttons);
+            Step(2);
+            Pad.Release(pad);
+            Step(2);
+        }
+
+        public void Press(params Buttons[] buttons)
+        {
+            Press(PlayerIndex.One, buttons);
+        }
+
+        public T Find<T>() where T : class
+        {
+            return Root.Components.OfType<T>().FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Steps until the condition holds, failing after the given number of frames.
+        /// </summary>
+        public void StepUntil(Func<bool> condition, int maxFrames = 600)
+        {
+            for (int i = 0; i < maxFrames && !condition(); i++)
+            {
+                Root.RunOneFrame();
+            }
+            Assert.True(condition(), "the game did not reach the expected state");
+        }
+
+        /// <summary>
+        /// Reads a non-public field of a game object.
+        /// </summary>
+        public static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+
+        public void Dispose()
+        {
+            Pad.Release(PlayerIndex.One);
+            Pad.Release(PlayerIndex.Two);
+            Root.Dispose();
+            Guide.SimulateTrialMode = true;
+            foreach (Type type in typeof(BHRoot).Assembly.GetTypes())
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (field.IsLiteral || field.IsInitOnly)
+                    {
+                        continue;
+                    }
+                    Type t = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
+                    if (typeof(GraphicsResource).IsAssignableFrom(t) || typeof(SpriteFont).IsAssignableFrom(t) ||
+                        typeof(IGameComponent).IsAssignableFrom(t) || t.Namespace == "Microsoft.Xna.Framework.Media" ||
+                        typeof(Microsoft.Xna.Framework.Audio.SoundEffect).IsAssignableFrom(t) || t == typeof(BattleHighSB.Menu.BHSaveLoad))
+                    {
+                        field.SetValue(null, null);
+                    }
+                    else if (t == typeof(bool) && (type.Namespace.StartsWith("BattleHighSB") || type.Namespace == "Microsoft.Xna.Framework.Media"))
+                    {
+                        field.SetValue(null, false);
+                    }
+                }
+            }
+            // Loaded once with the fonts cleared above, so cleared with them.
+            typeof(BattleHighSB.Menu.BHCredits).GetField("CreditsList", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, null);
+            if (Directory.Exists(SaveRoot))
+            {
+                Directory.Delete(SaveRoot, true);
+            }
         }
     }
 }

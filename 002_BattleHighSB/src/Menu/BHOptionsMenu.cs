@@ -275,11 +275,11 @@ namespace BattleHighSB.Menu
                     if(input.CheckGamePadPress(Buttons.A) || input.CheckGamePadPress(Buttons.Start))
                     {
                         if (BHRoot.GlobalSaveLoad == null) BHRoot.GlobalSaveLoad = new BHSaveLoad();
-                        BHRoot.GlobalSaveLoad.RequestDevice(false);
-                        // The callback is attached after the request. When loading completes, it
-                        // refreshes the displayed values and the round time index from the loaded
-                        // GameData.
+                        // The callback is attached before the request, whose worker thread may
+                        // finish first. When loading completes, it refreshes the displayed values
+                        // and the round time index from the loaded GameData.
                         BHRoot.GlobalSaveLoad.LoadFinishAction = this.UpdateFromGameData;
+                        BHRoot.GlobalSaveLoad.RequestDevice(false);
                         BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.MenuSelect, BHSaveLoad.GameData.SFXVol / 100f, -.5f,1f);
                     }
 

@@ -37,6 +37,9 @@ namespace BattleHighSB.Menu
         
         public BHSaveLoad()
         {
+            // The title reads GameData as soon as it asks for the load that runs on a worker
+            // thread, so defaults stand in until the load finishes.
+            GameData = NewData();
         }
 
         //Calls on Multithread
