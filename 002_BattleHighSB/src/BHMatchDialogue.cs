@@ -113,6 +113,7 @@ namespace BattleHighSB
         public void Destroy(bool startMatch)
         {
             input.Dispose();
+            Game.Components.Remove(this);
             base.Dispose(true);
             if (startMatch)
                 fsm.ChangeState(BHMatch.STATE_MATCH_INTRO);

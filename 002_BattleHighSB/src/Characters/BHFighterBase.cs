@@ -783,7 +783,7 @@ namespace BattleHighSB.Characters
         }//end JumpingAttackCheck()
 
 
-        protected virtual bool StandingAttackCheck()
+        public virtual bool StandingAttackCheck()
         {
             SideCheck();
             // Priority: jumps, crouch, dashes, then LP, HP, LK, HK, overhead or parry, then throw.

@@ -295,8 +295,9 @@ namespace BattleHighSB.Menu
                     BHCharSelect charSelect = new BHCharSelect(Game, this.modeType, false);
                     Game.Components.Add(charSelect);
                 }
-                // Each branch adds the next screen before this one is disposed. Dispose also
-                // clears the shared SFX instance list, including the win sound.
+                // Each branch adds the next screen before this one is removed and disposed.
+                // Dispose also clears the shared SFX instance list, including the win sound.
+                Game.Components.Remove(this);
                 this.Dispose();
             }
 

@@ -783,7 +783,7 @@ namespace BattleHighSB.Characters.Individual
             return false;
         }
 
-        protected override bool StandingAttackCheck()
+        public override bool StandingAttackCheck()
         {
             //Arion Basic special checks
             if (StandingSpecialCheck())

@@ -479,7 +479,7 @@ namespace BattleHighSB.Characters.Individual
 			return false;
 		}
 
-		protected override bool StandingAttackCheck()
+		public override bool StandingAttackCheck()
 		{
 			if (StandingSpecialCheck())
 				return true;

@@ -688,7 +688,7 @@ namespace BattleHighSB.Characters.Individual
 		#endregion
 
 		#region Check Standing Attack Set
-		protected override bool StandingAttackCheck()
+		public override bool StandingAttackCheck()
 		{
 			if (StandingSpecialCheck())
 				return true;

@@ -1009,7 +1009,7 @@ namespace BattleHighSB.Characters.Individual
             return base.JumpingAttackCheck();
         }
 
-        protected override bool StandingAttackCheck()
+        public override bool StandingAttackCheck()
         {
             if (StandingSpecialCheck())
                 return true;

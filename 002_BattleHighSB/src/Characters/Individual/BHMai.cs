@@ -547,7 +547,7 @@ namespace BattleHighSB.Characters.Individual
         #endregion
 
         #region input checking override methods
-        protected override bool StandingAttackCheck()
+        public override bool StandingAttackCheck()
         {
             if (StandingSpecialCheck())
                 return true;

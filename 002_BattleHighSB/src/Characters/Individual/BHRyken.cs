@@ -508,7 +508,7 @@ namespace BattleHighSB.Characters.Individual
             base.ExitAttack();
         }
 
-        protected override bool StandingAttackCheck()
+        public override bool StandingAttackCheck()
         {
             if (StandingSpecialCheck()) { 
                 return true;
