@@ -1079,7 +1079,6 @@ namespace BattleHighSB
             }
             // Disposing triggers the cleanup in Dispose, including unloading shared content. It
             // must come after the next screen has been created.
-            Game.Components.Remove(this);
             base.Dispose();
         }
 
