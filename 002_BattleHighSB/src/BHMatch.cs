@@ -1056,9 +1056,9 @@ namespace BattleHighSB
                     {
                         long score = 0;
                         int index = -1;
-                        // In single-player car mode player one's score is kept. Otherwise the
-                        // winner's is kept, which needs a winner.
-                        if (BHMatchCar.playerNumber == 1)
+                        // In single-player car mode, and after a two-player tie, player one's score
+                        // is kept. Otherwise the winner's is kept.
+                        if (BHMatchCar.playerNumber == 1 || winner == null)
                         {
                             index = fighters[0].ExtraParameters.CharIndex;
                             score = fighters[0].Score;

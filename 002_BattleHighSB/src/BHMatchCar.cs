@@ -445,7 +445,7 @@ namespace BattleHighSB
                 carTextureIndexes[rectIndex] = Math.Max(0, (-1 * (int)Math.Floor(carHealth[rectIndex] / 150.0f)) + 4);
 
                 fighters[index].ComboCounter += 1;
-                fighters[0].storedScore += 100L * fighters[0].ComboCounter * fighters[0].ComboCounter;
+                fighters[index].storedScore += 100L * fighters[index].ComboCounter * fighters[index].ComboCounter;
                 fighters[index].Score += 1000 * fighters[index].ComboCounter;
                 fighters[index].Energy += 10.0f;
 
