@@ -73,14 +73,35 @@ namespace BattleHigh.Tests
             Pad.Release(PlayerIndex.One);
             Pad.Release(PlayerIndex.Two);
             Root = new BHRoot();
+            Root.InactiveSleepTime = TimeSpan.Zero;
             Step(2);
         }
 
+        // RunOneFrame does not run the graphics work that other threads queue (the match
+        // loader's textures), which the platform's own loop would, so Step runs it after each
+        // frame.
+        private static readonly MethodInfo runQueuedWork = typeof(Game).Assembly
+            .GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+        private static readonly FieldInfo gameTimer = typeof(Game).GetField("_gameTimer", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly FieldInfo previousTicks = typeof(Game).GetField("_previousTicks", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly FieldInfo accumulated = typeof(Game).GetField("_accumulatedElapsedTime", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>
+        /// Runs the given number of updates, each one target frame of game time, without waiting
+        /// for the wall clock.
+        /// </summary>
         public void Step(int frames)
         {
             for (int i = 0; i < frames; i++)
             {
+                System.Diagnostics.Stopwatch timer = (System.Diagnostics.Stopwatch)gameTimer.GetValue(Root);
+                if (timer != null)
+                {
+                    previousTicks.SetValue(Root, timer.Elapsed.Ticks);
+                    accumulated.SetValue(Root, Root.TargetElapsedTime);
+                }
                 Root.RunOneFrame();
+                runQueuedWork.Invoke(null, null);
             }
         }
 
