@@ -415,5 +415,63 @@ namespace BattleHigh.Tests
                 Assert.Null(run.Find<BHGameOver>());
             }
         }
+    
+        [Fact]
+        public void ChallengeRecordsAClearedComboAndPauseSkipsToTheNext()
+        {
+            using (GameRun run = Fight.ToMainMenu(trial: false))
+            {
+                BHMatch match = Fight.Practice(run, 1, BHCharSelect.JIRO_INDEX);
+                BHFighterBase jiro = Fight.Fighters(match)[0];
+                Assert.Equal(BHModeType.Challenge, match.modeType);
+                Assert.Equal(0, BHMatch.observer.arcadeWins);
+                Assert.False(BHSaveLoad.GameData.Challenges[BHCharSelect.JIRO_INDEX][0]);
+
+                // Challenge 1 is a standing light punch.
+                Fight.Approach(run, PlayerIndex.One, jiro);
+                run.Press(Buttons.X);
+                run.StepUntil(() => BHMatch.observer.arcadeWins == 1, 300);
+                Assert.True(BHSaveLoad.GameData.Challenges[BHCharSelect.JIRO_INDEX][0]);
+
+                run.Press(Buttons.Start);
+                for (int i = 0; i < 5; i++)
+                {
+                    run.Press(Buttons.DPadDown);
+                }
+                run.Press(Buttons.A);
+                Assert.Equal(2, BHMatch.observer.arcadeWins);
+                run.Press(Buttons.DPadUp);
+                run.Press(Buttons.A);
+                run.Press(Buttons.A);
+                Assert.Equal(0, BHMatch.observer.arcadeWins);
+                run.Press(Buttons.B);
+                Assert.Null(run.Find<BHPauseMenu>());
+            }
+        }
+
+        [Fact]
+        public void AProjectileThatStrikesStopsBeingActive()
+        {
+            using (GameRun run = Fight.ToMainMenu(trial: true))
+            {
+                BHMatch match = Fight.Practice(run, 3, BHCharSelect.JIRO_INDEX);
+                BHFighterBase jiro = Fight.Fighters(match)[0];
+                BHFighterBase dummy = Fight.Fighters(match)[1];
+                BHProjectile rock = jiro.Projectiles[0];
+                Assert.False(rock.Active);
+
+                // Quarter circle back and light punch throws the rock.
+                foreach (Buttons[] step in new[] { new[] { Buttons.DPadDown }, new[] { Buttons.DPadDown, Buttons.DPadLeft },
+                    new[] { Buttons.DPadLeft }, new[] { Buttons.DPadLeft, Buttons.X } })
+                {
+                    Pad.Hold(PlayerIndex.One, step);
+                    run.Step(3);
+                }
+                Pad.Release(PlayerIndex.One);
+                run.StepUntil(() => rock.Active, 120);
+                run.StepUntil(() => !rock.Active, 600);
+                Assert.True(dummy.Health < BHFighterBase.Max_Health);
+            }
+        }
     }
 }
