@@ -52,8 +52,7 @@ namespace BattleHigh.Tests
 
         public static BHMatch WaitForMatch(GameRun run)
         {
-            for (int i = 0; i < 3000 && run.Find<BHMatch>() == null; i++) run.Step(1);
-            if (run.Find<BHMatch>() == null) Assert.Fail("percent " + GameRun.Field(run.Find<BHPreMatchLoader>(), "percentLoaded") + " ready " + GameRun.Field(run.Find<BHPreMatchLoader>(), "readyToPlay") + " time " + GameRun.Field(run.Find<BHPreMatchLoader>(), "_timeLeft"));
+            run.StepUntil(() => run.Find<BHMatch>() != null, 3000);
             BHMatch match = run.Find<BHMatch>();
             run.StepUntil(() => match.IsInGamePlay || BHMatch.dialogue != null, 900);
             return match;
@@ -471,6 +470,59 @@ namespace BattleHigh.Tests
                 run.StepUntil(() => rock.Active, 120);
                 run.StepUntil(() => !rock.Active, 600);
                 Assert.True(dummy.Health < BHFighterBase.Max_Health);
+            }
+        }
+    
+        [Fact]
+        public void ClearingArcadeMeetsTheRivalsUnlocksTheEndingAndTheHonorRoll()
+        {
+            using (GameRun run = Fight.ToMainMenu(trial: false))
+            {
+                BHMatch match = Fight.Arcade(run, BHCharSelect.JIRO_INDEX);
+                GameObserver observer = BHMatch.observer;
+                int[] wins = (int[])GameRun.Field(observer, "_wins");
+                Assert.Null(BHMatch.dialogue);
+                Rounds.Win(run, match, 0);
+                Assert.Equal(1, observer.arcadeWins);
+
+                // Stages 2 and 3, and 5 and 6, are skipped; the rival stages 4 and 7 are fought.
+                foreach (int skipTo in new[] { 3, 6 })
+                {
+                    wins[2] = skipTo;
+                    run.Press(Buttons.A);
+                    run.StepUntil(() => run.Find<BHMatchDialogue>() != null, 3000);
+                    match = run.Find<BHMatch>();
+                    Assert.False(match.IsInGamePlay);
+                    run.Press(Buttons.Start);
+                    Assert.Null(run.Find<BHMatchDialogue>());
+                    Rounds.Win(run, match, 0);
+                }
+                Assert.Equal(7, observer.arcadeWins);
+                long score = observer.ARCADE_score;
+
+                run.Press(Buttons.A);
+                run.StepUntil(() => run.Find<BHEnding>() != null, 3000);
+                Assert.True(BHSaveLoad.GameData.StoryData[BHCharSelect.JIRO_INDEX][(int)BHSaveLoad.CharMemories.Victory]);
+                Assert.Contains(BHSaveLoad.GameData.Journal, entry => entry[1] == "Jiro");
+                Assert.Contains(score, BHSaveLoad.GameData.ArcadeScores);
+                Assert.Equal(Environment.UserName, BHSaveLoad.GameData.ArcadeNames[Array.IndexOf(BHSaveLoad.GameData.ArcadeScores, score)]);
+
+                // The ending's animation and dialogue advance under its theme; B skips to the
+                // credits, which lead back to the main menu.
+                BHEnding ending = run.Find<BHEnding>();
+                Assert.NotNull(GameRun.Field(ending, "_song"));
+                string firstLine = (string)GameRun.Field(ending, "_textCurrent");
+                run.Step(240);
+                Assert.NotEqual(firstLine, (string)GameRun.Field(ending, "_textCurrent"));
+                run.Press(Buttons.B);
+                Assert.Null(run.Find<BHEnding>());
+                Assert.NotNull(run.Find<BHCredits>());
+                run.Press(Buttons.A);
+                Assert.NotNull(run.Find<BHMainMenu>());
+
+                Fight.ChooseMode(run, 5);
+                BHHonorRoll honor = run.Find<BHHonorRoll>();
+                Assert.Contains(Environment.UserName, (string[])GameRun.Field(honor, "_nameSets"));
             }
         }
     }

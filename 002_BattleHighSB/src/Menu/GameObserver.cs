@@ -352,11 +352,12 @@ namespace BattleHighSB.Menu
                     return;
                 }
 
-				// Only the controlling player's wins add score and advance the arcade stage;
-				// otherwise the per-fighter win count is raised.
+				// Only the controlling player's wins carry the score and advance the arcade stage;
+				// otherwise the per-fighter win count is raised. The winner's score already
+				// starts from the carried arcade score, so it becomes the new total.
 				if (BHRoot.ControllingPlayer == BHRoot.SubPlayer)
 				{
-					ARCADE_score += (long)winner.Score;
+					ARCADE_score = (long)winner.Score;
 					_wins[2]++;
 				}
 				else
