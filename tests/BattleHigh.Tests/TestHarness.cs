@@ -133,7 +133,7 @@ namespace BattleHigh.Tests
         {
             for (int i = 0; i < maxFrames && !condition(); i++)
             {
-                Root.RunOneFrame();
+                Step(1);
             }
             Assert.True(condition(), "the game did not reach the expected state");
         }
@@ -144,6 +144,11 @@ namespace BattleHigh.Tests
         public static object Field(object owner, string name)
         {
             return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+
+        public static void SetField(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
         }
 
         public void Dispose()
