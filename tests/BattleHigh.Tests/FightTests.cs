@@ -287,10 +287,7 @@ namespace BattleHigh.Tests
                 run.Press(Buttons.Start);
                 Assert.NotNull(run.Find<BHPauseMenu>());
                 Assert.True(BHMatch.pause);
-                for (int i = 0; i < 4; i++)
-                {
-                    run.Press(Buttons.DPadDown);
-                }
+                run.Repeat(Buttons.DPadDown, 4);
                 run.Press(Buttons.A);
                 run.Press(Buttons.DPadDown);
                 run.Press(Buttons.A);
@@ -433,10 +430,7 @@ namespace BattleHigh.Tests
                 Assert.True(BHSaveLoad.GameData.Challenges[BHCharSelect.JIRO_INDEX][0]);
 
                 run.Press(Buttons.Start);
-                for (int i = 0; i < 5; i++)
-                {
-                    run.Press(Buttons.DPadDown);
-                }
+                run.Repeat(Buttons.DPadDown, 5);
                 run.Press(Buttons.A);
                 Assert.Equal(2, BHMatch.observer.arcadeWins);
                 run.Press(Buttons.DPadUp);

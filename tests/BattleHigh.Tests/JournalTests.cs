@@ -28,10 +28,7 @@ namespace BattleHigh.Tests
                 Assert.Equal("--__--", BHSaveLoad.GameData.Journal[1][0]);
                 Assert.Equal("Backstory Entry!", GameRun.Field(journal, "caption"));
 
-                for (int i = 0; i < 9; i++)
-                {
-                    run.Press(Buttons.DPadDown);
-                }
+                run.Repeat(Buttons.DPadDown, 9);
                 Assert.Equal(9, list.CurrentChoice);
                 Assert.Equal(2, GameRun.Field(journal, "topChoice"));
                 Assert.Equal(string.Empty, GameRun.Field(journal, "caption"));

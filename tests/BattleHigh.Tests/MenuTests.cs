@@ -13,10 +13,7 @@ namespace BattleHigh.Tests
     {
         private static GameRun StartToMainMenu(bool trial = true)
         {
-            GameRun run = new GameRun(trial);
-            run.Press(Buttons.Start);
-            run.StepUntil(() => run.Find<BHMainMenu>() != null);
-            return run;
+            return Fight.ToMainMenu(trial);
         }
 
         private static BHOptionsMenu OpenOptions(GameRun run)
@@ -100,10 +97,7 @@ namespace BattleHigh.Tests
             {
                 foreach (int downs in new[] { 1, 4, 5, 2 })
                 {
-                    for (int i = 0; i < downs; i++)
-                    {
-                        run.Press(Buttons.DPadDown);
-                    }
+                    run.Repeat(Buttons.DPadDown, downs);
                     run.Press(Buttons.A);
                     Assert.NotNull(run.Find<BHDemoReminder>());
                     Assert.NotNull(run.Find<BHMainMenu>());
@@ -112,10 +106,7 @@ namespace BattleHigh.Tests
                     Assert.Null(run.Find<BHHonorRoll>());
                     Assert.Null(run.Find<BHMiniGameSelect>());
                     run.StepUntil(() => run.Find<BHDemoReminder>() == null, 2000);
-                    for (int i = 0; i < downs; i++)
-                    {
-                        run.Press(Buttons.DPadUp);
-                    }
+                    run.Repeat(Buttons.DPadUp, downs);
                 }
             }
         }
@@ -126,25 +117,16 @@ namespace BattleHigh.Tests
             using (GameRun run = StartToMainMenu())
             {
                 BHOptionsMenu options = OpenOptions(run);
-                for (int i = 0; i < 6; i++)
-                {
-                    run.Press(Buttons.DPadRight);
-                }
+                run.Repeat(Buttons.DPadRight, 6);
                 Assert.Equal(8, BHSaveLoad.GameData.Difficulty);
-                for (int i = 0; i < 9; i++)
-                {
-                    run.Press(Buttons.DPadLeft);
-                }
+                run.Repeat(Buttons.DPadLeft, 9);
                 Assert.Equal(1, BHSaveLoad.GameData.Difficulty);
                 Assert.Equal("1", Shown(options, 0));
 
                 run.Press(Buttons.DPadDown);
                 run.Press(Buttons.DPadRight);
                 Assert.True(float.IsPositiveInfinity(BHSaveLoad.GameData.RoundTimer));
-                for (int i = 0; i < 5; i++)
-                {
-                    run.Press(Buttons.DPadLeft);
-                }
+                run.Repeat(Buttons.DPadLeft, 5);
                 Assert.Equal(30, BHSaveLoad.GameData.RoundTimer);
 
                 run.Press(Buttons.DPadDown);
@@ -182,10 +164,7 @@ namespace BattleHigh.Tests
 
                 run.Press(Buttons.B);
                 Assert.Equal(BHInputButtons.LPunch, BHInput.InputDictionaries[0][Buttons.B]);
-                for (int i = 0; i < 6; i++)
-                {
-                    run.Press(Buttons.DPadDown);
-                }
+                run.Repeat(Buttons.DPadDown, 6);
                 run.Press(Buttons.A);
                 Assert.Equal(BHInputButtons.HKick, BHInput.InputDictionaries[0][Buttons.B]);
                 run.Press(Buttons.DPadDown);
@@ -203,10 +182,7 @@ namespace BattleHigh.Tests
             using (GameRun run = StartToMainMenu())
             {
                 BHOptionsMenu options = OpenOptions(run);
-                for (int i = 0; i < 2; i++)
-                {
-                    run.Press(Buttons.DPadUp);
-                }
+                run.Repeat(Buttons.DPadUp, 2);
                 run.Press(Buttons.A);
                 BHCredits credits = run.Find<BHCredits>();
                 Assert.NotNull(credits);
@@ -229,27 +205,18 @@ namespace BattleHigh.Tests
             {
                 BHOptionsMenu options = OpenOptions(run);
                 run.Press(Buttons.DPadRight);
-                for (int i = 0; i < 5; i++)
-                {
-                    run.Press(Buttons.DPadDown);
-                }
+                run.Repeat(Buttons.DPadDown, 5);
                 run.Press(Buttons.A);
                 string file = Path.Combine(run.SaveRoot, "BattleHigh", "SaveData.xml");
                 run.StepUntil(() => File.Exists(file) && new FileInfo(file).Length > 0);
                 run.Step(10);
 
-                for (int i = 0; i < 5; i++)
-                {
-                    run.Press(Buttons.DPadUp);
-                }
+                run.Repeat(Buttons.DPadUp, 5);
                 run.Press(Buttons.DPadLeft);
                 run.Press(Buttons.DPadLeft);
                 Assert.Equal(3, BHSaveLoad.GameData.Difficulty);
 
-                for (int i = 0; i < 6; i++)
-                {
-                    run.Press(Buttons.DPadDown);
-                }
+                run.Repeat(Buttons.DPadDown, 6);
                 run.Press(Buttons.A);
                 run.StepUntil(() => BHSaveLoad.GameData.Difficulty == 5);
                 run.StepUntil(() => Shown(options, 0) == "5");
@@ -263,10 +230,7 @@ namespace BattleHigh.Tests
             {
                 BHOptionsMenu options = OpenOptions(run);
                 run.Press(Buttons.DPadRight);
-                for (int i = 0; i < 5; i++)
-                {
-                    run.Press(Buttons.DPadDown);
-                }
+                run.Repeat(Buttons.DPadDown, 5);
                 run.Press(Buttons.A);
                 string file = Path.Combine(run.SaveRoot, "BattleHigh", "SaveData.xml");
                 run.StepUntil(() => File.Exists(file) && File.ReadAllText(file).Contains("<Difficulty>5</Difficulty>"));

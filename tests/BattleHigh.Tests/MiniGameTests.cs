@@ -19,10 +19,7 @@ namespace BattleHigh.Tests
             Fight.ChooseMode(run, 2);
             BHMiniGameSelect select = run.Find<BHMiniGameSelect>();
             Assert.NotNull(select);
-            for (int i = 0; i < game; i++)
-            {
-                run.Press(Buttons.DPadRight);
-            }
+            run.Repeat(Buttons.DPadRight, game);
             return select;
         }
 

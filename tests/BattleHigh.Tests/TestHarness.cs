@@ -121,6 +121,17 @@ namespace BattleHigh.Tests
             Press(PlayerIndex.One, buttons);
         }
 
+        /// <summary>
+        /// Presses one button of pad One the given number of times.
+        /// </summary>
+        public void Repeat(Buttons button, int times)
+        {
+            for (int i = 0; i < times; i++)
+            {
+                Press(PlayerIndex.One, button);
+            }
+        }
+
         public T Find<T>() where T : class
         {
             return Root.Components.OfType<T>().FirstOrDefault();
