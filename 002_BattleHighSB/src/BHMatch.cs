@@ -886,6 +886,19 @@ namespace BattleHighSB
         }
 
         /// <summary>
+        /// Used by the one-player mini-games: the second fighter is parked at the center, below the
+        /// ground line, and cannot be hit.
+        /// </summary>
+        protected void ParkUnderFloor(BHFighterBase fighter)
+        {
+            fighter.LANDING_Y = 417.25f;
+            fighter.Position.X = stageMiddle;
+            fighter.Position.Y = 417.25f;
+            fighter.canBeHit = false;
+            fighter.cornered = true;
+        }
+
+        /// <summary>
         /// Higher remaining health wins the round; equal health is a loss for both. For a winner,
         /// it starts a score tally of time, health, combo and super bonuses.
         /// </summary>

@@ -182,15 +182,10 @@ namespace BattleHighSB
 
         public override void KeepInBounds(BHFighterBase fighter)
         {
+            // The second fighter only throws the balls.
             if (fighter.FighterIndex == 1)
             {
-                // The second fighter only throws the balls: it is parked under the floor at the
-                // centre and cannot be hit.
-                fighter.LANDING_Y = 417.25f;
-                fighter.Position.X = stageMiddle;
-                fighter.Position.Y = 417.25f;
-                fighter.canBeHit = false;
-                fighter.cornered = true;
+                ParkUnderFloor(fighter);
             }
             base.KeepInBounds(fighter);
         }

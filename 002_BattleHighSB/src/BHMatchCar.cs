@@ -326,13 +326,7 @@ namespace BattleHighSB
             }
             else
             {
-                // In single-player mode the second fighter is parked at the center, below the
-                // ground line, and cannot be hit.
-                fighter.LANDING_Y = 417.25f;
-                fighter.Position.X = stageMiddle;
-                fighter.Position.Y = 417.25f;
-                fighter.canBeHit = false;
-                fighter.cornered = true;
+                ParkUnderFloor(fighter);
             }
             base.KeepInBounds(fighter);
         }
