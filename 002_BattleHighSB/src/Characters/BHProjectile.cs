@@ -59,6 +59,45 @@ namespace BattleHighSB.Characters
         {
         }
 
+        /// <summary>
+        /// Checks a flying projectile against the opponent's projectiles, the opponent and the
+        /// stage, destroying it on contact.
+        /// </summary>
+        protected void Collide()
+        {
+            //We check collision against character projectiles
+            foreach (BHProjectile i in target.Projectiles)
+            {
+                if (i.Active &&
+                    i.Bounds.Intersects(Bounds))
+                {
+                    //destroy if easily collided with
+                    if (i.easyDestroy)
+                    {
+                        // Both projectiles are destroyed only when the other one is
+                        // easyDestroy. Otherwise this update just stops and this projectile
+                        // carries on.
+                        this.Destroy();
+                        i.Destroy();
+                    }
+                    return;
+                }
+            }
+            //Collide with player
+            if (Bounds.Intersects(target.BoundingBox) && target.canBeHit)
+            {
+                player.testHit(player.Parameters.GetAttackIndex(attackIndex));
+                Destroy();
+                return;
+            }
+
+            //Check if the stage was hit at the projectile still exists.
+            if (BHFighterBase.Match.TestAttackInStage(player.FighterIndex, player.Parameters.GetAttackIndex(attackIndex), ref Bounds))
+            {
+                Destroy();
+            }
+        }
+
         public virtual void UpdatePosition()
         {
             Location += Speed;

@@ -97,37 +97,7 @@ namespace BattleHighSB.Characters.Individual
                     //move
                     UpdatePosition();
                     //collision
-                    //We check collision against character projectiles
-                    foreach (BHProjectile i in target.Projectiles)
-                    {
-                        if (i.Active &&
-                            i.Bounds.Intersects(Bounds))
-                        {
-                            //destroy if easily collided with
-                            if (i.easyDestroy)
-                            {
-                                // Both projectiles are destroyed only when the other one is
-                                // easyDestroy. Otherwise this update just stops and the rock
-                                // carries on.
-                                this.Destroy();
-                                i.Destroy();
-                            }
-                            return;
-                        }
-                    }
-                    //Collide with player
-                    if (Bounds.Intersects(target.BoundingBox) && target.canBeHit)
-                    {
-                        player.testHit(player.Parameters.GetAttackIndex(attackIndex));
-                        Destroy();
-                        return;
-                    }
-
-                    //Check if the stage was hit at the projectile still exists.
-                    if (BHFighterBase.Match.TestAttackInStage(player.FighterIndex, player.Parameters.GetAttackIndex(attackIndex), ref Bounds))
-                    {
-                        Destroy();
-                    }
+                    Collide();
                 }
             }
         }

@@ -50,30 +50,7 @@ namespace BattleHighSB.Characters.Individual
                     return;
                 }
 
-                foreach (BHProjectile i in target.Projectiles)
-                {
-                    if (i.Active && i.Bounds.Intersects(Bounds))
-                    {
-                        if (i.easyDestroy)
-                        {
-                            this.Destroy();
-                            i.Destroy();
-                        }
-                        return;
-                    }
-                }
-
-                if (Bounds.Intersects(target.BoundingBox) && target.canBeHit)
-                {
-                    player.testHit(player.Parameters.GetAttackIndex(attackIndex));
-                    Destroy();
-                    return;
-                }
-
-                if (BHFighterBase.Match.TestAttackInStage(player.FighterIndex, player.Parameters.GetAttackIndex(attackIndex), ref Bounds))
-                {
-                    Destroy();
-                }
+                Collide();
             }
         }
 
