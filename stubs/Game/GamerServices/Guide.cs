@@ -10,9 +10,6 @@ namespace Microsoft.Xna.Framework.GamerServices
 {
     public static class Guide
     {
-        private static readonly object visibleLock = new object();
-        private static int openBoxes;
-
         /// <summary>
         /// XNA's switch for testing trial mode; true until a test sets it.
         /// </summary>
@@ -27,17 +24,11 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         /// <summary>
-        /// True only while a message box is being shown.
+        /// Always false: message boxes are answered before the call that shows them returns.
         /// </summary>
         public static bool IsVisible
         {
-            get
-            {
-                lock (visibleLock)
-                {
-                    return openBoxes > 0;
-                }
-            }
+            get { return false; }
         }
 
         public static IAsyncResult BeginShowMessageBox(PlayerIndex player, string title, string text, IEnumerable<string> buttons, int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
@@ -72,23 +63,9 @@ namespace Microsoft.Xna.Framework.GamerServices
             if (focusButton < 0 || focusButton >= buttonList.Count)
                 throw new ArgumentOutOfRangeException("focusButton");
 
-            lock (visibleLock)
-            {
-                openBoxes++;
-            }
-            try
-            {
-                Console.WriteLine("[Guide] Message box ({0}, {1}): {2}", audience, icon, title);
-                Console.WriteLine("[Guide] {0}", text);
-                Console.WriteLine("[Guide] Buttons: {0}; chosen: {1}", string.Join(" | ", buttonList), buttonList[focusButton]);
-            }
-            finally
-            {
-                lock (visibleLock)
-                {
-                    openBoxes--;
-                }
-            }
+            Console.WriteLine("[Guide] Message box ({0}, {1}): {2}", audience, icon, title);
+            Console.WriteLine("[Guide] {0}", text);
+            Console.WriteLine("[Guide] Buttons: {0}; chosen: {1}", string.Join(" | ", buttonList), buttonList[focusButton]);
 
             // The box is closed before the callback runs, as on the console.
             GuideResult result = new GuideResult(state, focusButton);

@@ -30,7 +30,7 @@ namespace Microsoft.Xna.Framework.Storage
 
         public static StorageDevice EndShowSelector(IAsyncResult result)
         {
-            return (StorageDevice)Answer(result);
+            return (StorageDevice)((GuideResult)result).Value;
         }
 
         /// <summary>
@@ -38,11 +38,6 @@ namespace Microsoft.Xna.Framework.Storage
         /// </summary>
         public IAsyncResult BeginOpenContainer(string displayName, AsyncCallback callback, object state)
         {
-            if (string.IsNullOrEmpty(displayName))
-                throw new ArgumentNullException("displayName");
-            if (displayName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || displayName == "." || displayName == "..")
-                throw new ArgumentException("A container name must be a plain folder name.", "displayName");
-
             string folder = Path.Combine(rootPath, displayName);
             Directory.CreateDirectory(folder);
             GuideResult result = new GuideResult(state, new StorageContainer(folder));
@@ -53,7 +48,7 @@ namespace Microsoft.Xna.Framework.Storage
 
         public StorageContainer EndOpenContainer(IAsyncResult result)
         {
-            return (StorageContainer)Answer(result);
+            return (StorageContainer)((GuideResult)result).Value;
         }
 
         private static string SaveRoot()
@@ -62,14 +57,6 @@ namespace Microsoft.Xna.Framework.Storage
             if (string.IsNullOrEmpty(root))
                 root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BattleHighSB");
             return Path.GetFullPath(root);
-        }
-
-        private static object Answer(IAsyncResult result)
-        {
-            GuideResult guideResult = result as GuideResult;
-            if (guideResult == null)
-                throw new ArgumentException("The result did not come from this storage device.", "result");
-            return guideResult.Value;
         }
     }
 }
