@@ -90,6 +90,7 @@ namespace BattleHighSB
         public void AddParticles(int number, Texture2D tex, float time, Vector2 position, Vector2 speed,
                                  Vector2 gravity, Color color, Vector2 scale, float rotation)
         {
+            lock (ParticleList)
             for (int i = 0; i < number; i++)
             {
                 if (ParticleList.Count <= i)
@@ -115,6 +116,7 @@ namespace BattleHighSB
 
         public void Draw(ref SpriteBatch sb)
         {
+            lock (ParticleList)
             for (int i = 0; i < ParticleList.Count; i++)
                 ParticleList[i].Draw(ref sb);
         }
@@ -124,6 +126,7 @@ namespace BattleHighSB
         /// </summary>
         public void Update(ref float elapsedSeconds)
         {
+            lock (ParticleList)
             for (int i = ParticleList.Count - 1; i >= 0; i--)
             {
                 if (!ParticleList[i].done)

@@ -120,6 +120,10 @@ namespace BattleHigh.Tests
                 Assert.IsType<BHMatchVolley>(match);
                 BHFighterBase one = Fight.Fighters(match)[0];
                 BHFighterBase two = Fight.Fighters(match)[1];
+                // The swing's start and speed are drawn at random: here the barrel starts toward
+                // player one at the fastest speed the draw gives.
+                GameRun.SetField(match, "_barrelTime", MathHelper.Pi);
+                GameRun.SetField(match, "_barrelSpeedRate", 1f);
 
                 Vector2 swing = (Vector2)GameRun.Field(match, "_barrelPosition");
                 run.Step(30);
@@ -177,18 +181,19 @@ namespace BattleHigh.Tests
                 BattleHighLibrary.Stages.BHBallParameters[] balls =
                     (BattleHighLibrary.Stages.BHBallParameters[])GameRun.Field(match, "balls");
 
-                // Each ball that comes near is met with a light punch.
+                // Each ball that comes near in front of the player is met with a crouching light
+                // kick; only a ball the kick meets scores.
                 run.StepUntil(() => Array.Exists(balls, b => b.activityState == 1), 600);
                 long before = fighter.Score;
                 for (int i = 0; i < 3000 && run.Find<BHMatch>() == match && match.IsInGamePlay; i++)
                 {
-                    if (Array.Exists(balls, b => b.activityState == 1 && Math.Abs(b.position.X - fighter.Position.X) < 90))
+                    if (Array.Exists(balls, b => b.activityState == 1 && (b.position.X - fighter.Position.X) * fighter.Side is > 0 and < 90))
                     {
-                        run.Press(Buttons.X);
+                        run.Press(Buttons.DPadDown, Buttons.A);
                     }
                     run.Step(1);
                 }
-                Assert.True(fighter.Score > before || fighter.Health < BHFighterBase.Max_Health);
+                Assert.True(fighter.Score > before, "score " + fighter.Score + ", ballsHit " + GameRun.Field(match, "ballsHit"));
                 BHSaveLoad.GameData.BallGameScores[0] = 0;
                 run.StepUntil(() => run.Find<BHCharSelect>() != null, 3000);
                 Assert.Equal(fighter.Score, BHSaveLoad.GameData.BallGameScores[0]);
