@@ -79,8 +79,8 @@ namespace BattleHighSB
             // Each asterisk in the path is replaced with the character name.
             _endingData = ((BHRoot)game).contentImage.Load<BHFighterEndingData>(path);
 
-            // An empty first file name means no animation sets are loaded, and the player built
-            // further down has no data.
+            // An empty first file name means no animation files: one empty set stands in, so the
+            // dialogue plays over black.
             if (_endingData.FlashDataFiles[0] != "")
             {
                 _endingDataSets = new FlashAnimData[(_endingData.FlashDataFiles.Length)];
@@ -104,6 +104,10 @@ namespace BattleHighSB
                         }
                     }
                 }
+            }
+            else
+            {
+                _endingDataSets = new FlashAnimData[] { new FlashAnimData() { Children = new FlashAnimChild[0] } };
             }
             _endingTexts = _endingData.Dialogue;
 
@@ -240,10 +244,13 @@ namespace BattleHighSB
                             _endingPlayer.Loop = false;
                         }
                         _endTextLine = 0;
-                        // Dialogue sets follow the animation sets one for one.
+                        // Dialogue sets follow the animation sets one for one. With no set left,
+                        // the index steps back and the last line stays while the animations play.
                         _endTextSet++;
                         if (_endTextSet >= _endingTexts.Length)
                         {
+                            --_endTextSet;
+                            _endTextLine = _endingTexts[_endTextSet].Length;
                             base.Update(gameTime);
                             return;
                         }

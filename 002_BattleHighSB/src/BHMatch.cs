@@ -419,7 +419,7 @@ namespace BattleHighSB
             #endregion
             #region Render Targets
             // Not used. Both targets below are hard-coded to the 640x360 internal resolution so
-            // they match GAME_RECT.
+            // they match GAME_RECT; Dispose releases them.
             PresentationParameters pp = game.GraphicsDevice.PresentationParameters;
             renderTarget = new RenderTarget2D(game.GraphicsDevice, 640, 360);
             projTarget = new RenderTarget2D(game.GraphicsDevice, 640, 360);
@@ -511,8 +511,8 @@ namespace BattleHighSB
 
 
         /// <summary>
-        /// Restores the frame rate changed by a KO and stops the music. It disposes the stage, the
-        /// input devices and the sound instances, and records Arcade clears. It then unloads both
+        /// Restores the frame rate changed by a KO and stops the music. It disposes the render
+        /// targets, the stage, the input devices and the sound instances, and records Arcade clears. It then unloads both
         /// shared content managers.
         /// </summary>
         protected override void Dispose(bool disposing)
@@ -522,6 +522,8 @@ namespace BattleHighSB
             base.Game.TargetElapsedTime = timeSpanDefault;
             MediaPlayer.Stop();
             ParticleSystem.Dispose();
+            renderTarget.Dispose();
+            projTarget.Dispose();
             stage.Dispose();
             // Cleared so fighters cannot reach a disposed match.
             BHFighterBase.Match = null;
@@ -1327,8 +1329,8 @@ namespace BattleHighSB
             sb.DrawString(GameObserver.ChallengeFont, fighters[1].Parameters.Name, vecCharacterNames[1], Color.White, 0,
                 (GameObserver.ChallengeFont.MeasureString(fighters[1].Parameters.Name)) * new Vector2(1, 0), .5f, SpriteEffects.None, 1);
 
-            // Reads the static observer's mode without a null check.
-            if (observer.ModeType != BHModeType.Challenge && observer.ModeType != BHModeType.Training)
+            // The match's own mode, which the observer shares, so a null observer does not matter.
+            if (modeType != BHModeType.Challenge && modeType != BHModeType.Training)
             {
                 //draw scores
                 sb.DrawString(GameObserver.ChallengeFont, fighters[0].ScoreString, vecDrawScore[0], Color.White, 0, Vector2.Zero, .5f, SpriteEffects.None, 1);

@@ -178,9 +178,13 @@ namespace BattleHighSB
         {
           foreach (BHFighterBase fighter in fighters)
           {
-            // Any fighter already at zero health stops the whole contact check for this frame.
+            // Any fighter already at zero health stops the whole contact check for this frame;
+            // the base update still runs.
             if (fighter.Health <= 0)
+            {
+              base.updateGameplay();
               return;
+            }
 
             if (!fighter.BoundingBox.Intersects(rect))
               continue;

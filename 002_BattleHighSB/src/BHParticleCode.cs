@@ -57,11 +57,12 @@ namespace BattleHighSB
 
         /// <summary>
         /// Several calls before the worker wakes still need only one wake, since the worker drains
-        /// the whole list each time.
+        /// the whole list each time. The list is locked, as the worker takes from it meanwhile.
         /// </summary>
         public void AddAction(Action action)
         {
-            actionList.Add(action);
+            lock (actionList)
+                actionList.Add(action);
             A_R_E.Set();
         }
 
@@ -74,9 +75,13 @@ namespace BattleHighSB
                 while (actionList.Count > 0)
                 {
                     // Runs the action before removing it, so the list is not empty while it still
-                    // runs.
-                    actionList[0]();
-                    actionList.Remove(actionList[0]);
+                    // runs; the lock is held only to read and remove, not while it runs.
+                    Action next;
+                    lock (actionList)
+                        next = actionList[0];
+                    next();
+                    lock (actionList)
+                        actionList.Remove(actionList[0]);
                 }
                 
             }

@@ -130,7 +130,9 @@ namespace BattleHighSB
                 // If the distances are also zero, coincident else parallel
                 if (Math.Abs(ua) <= 0.00001f && Math.Abs(ub) <= 0.00001f)
                 {
-                    isIntersection = true;
+                    // On one line, the segments meet only where their spans overlap.
+                    isIntersection = Math.Max(Math.Min(x1, x2), Math.Min(x3, x4)) <= Math.Min(Math.Max(x1, x2), Math.Max(x3, x4)) &&
+                                     Math.Max(Math.Min(y1, y2), Math.Min(y3, y4)) <= Math.Min(Math.Max(y1, y2), Math.Max(y3, y4));
 
                     // For overlapping collinear segments the midpoint of the first segment is
                     // returned, even if the overlap lies elsewhere.

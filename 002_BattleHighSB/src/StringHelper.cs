@@ -40,9 +40,8 @@ namespace BattleHighSB
                 {
                     buffer += " ";
 
-                    // Measures the whole text so far, not just the current line, so once any line
-                    // has wrapped the width check includes earlier lines.
-                    measure = font.MeasureString(finalText + buffer);
+                    // Measures only the current line, the text after the last line break.
+                    measure = font.MeasureString(finalText.Substring(finalText.LastIndexOf('\n') + 1) + buffer);
 
 
                     if (measure.X <= widthLimit)
@@ -67,7 +66,7 @@ namespace BattleHighSB
 
             // The final word has no trailing whitespace to trigger a check inside the loop, so it
             // is measured and placed here.
-            measure = font.MeasureString(finalText + buffer);
+            measure = font.MeasureString(finalText.Substring(finalText.LastIndexOf('\n') + 1) + buffer);
 
 
             if (measure.X <= widthLimit)

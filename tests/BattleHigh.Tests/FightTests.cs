@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using BattleHighSB;
 using BattleHighSB.Characters;
+using BattleHighSB.Characters.Individual;
 using BattleHighSB.Menu;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -116,6 +117,29 @@ namespace BattleHigh.Tests
             }
             Pad.Release(pad);
             run.Step(2);
+        }
+
+        /// <summary>
+        /// Holds each step of a motion on the pad for three frames, then lets go.
+        /// </summary>
+        public static void Motion(GameRun run, PlayerIndex pad, params Buttons[][] steps)
+        {
+            foreach (Buttons[] step in steps)
+            {
+                Pad.Hold(pad, step);
+                run.Step(3);
+            }
+            Pad.Release(pad);
+        }
+
+        /// <summary>
+        /// Counts the pixels of the given colour on the last frame drawn.
+        /// </summary>
+        public static int PixelsOf(GameRun run, Color color)
+        {
+            Color[] screen = new Color[1280 * 720];
+            run.Root.GraphicsDevice.GetBackBufferData(screen);
+            return screen.Count(c => c == color);
         }
 
         /// <summary>
@@ -348,6 +372,8 @@ namespace BattleHigh.Tests
                 BHFighterBase player = Fight.Fighters(match)[0];
                 BHFighterBase cpu = Fight.Fighters(match)[1];
                 Assert.IsType<BHArtificialIntelligence>(cpu.Input);
+                Assert.True(cpu.Input.Super.IsAI());
+                Assert.False(player.Input.Super.IsAI());
                 Assert.Equal(0, BHMatch.observer.arcadeWins);
 
                 run.StepUntil(() => player.Health < BHFighterBase.Max_Health, 2400);
@@ -378,6 +404,8 @@ namespace BattleHigh.Tests
                 }
                 run.StepUntil(() => run.Find<BHMainMenu>() != null && run.Find<BHDemoReminder>() != null, 1200);
                 Assert.Null(run.Find<BHMatch>());
+                Assert.Null(run.Find<BHPreMatchLoader>());
+                run.StepUntil(() => run.Find<BHDemoReminder>() == null, 300);
             }
         }
 
@@ -399,6 +427,14 @@ namespace BattleHigh.Tests
                 run.Press(Buttons.A);
                 match = Fight.WaitForMatch(run);
                 Assert.Equal(1, BHMatch.observer.continuesUsed);
+
+                // The continue lowers the difficulty below four; the CPU still waits between its
+                // opponent checks.
+                BHArtificialIntelligence cpu = (BHArtificialIntelligence)Fight.Fighters(match)[1].Input;
+                Assert.True(cpu.Difficulty < 4);
+                run.StepUntil(() => match.IsInGamePlay, 1200);
+                run.Step(30);
+                Assert.True((float)GameRun.Field(cpu, "_opponentCheckTime") > 0);
 
                 Rounds.LoseToCpu(run, match);
                 run.Step(120);
@@ -439,6 +475,102 @@ namespace BattleHigh.Tests
                 Assert.Equal(0, BHMatch.observer.arcadeWins);
                 run.Press(Buttons.B);
                 Assert.Null(run.Find<BHPauseMenu>());
+
+                // Inputs recorded after the whole combo leave the challenge cleared.
+                int[] combo = BHMatch.observer.controllingCharExtras.ChallengeCombos[0];
+                BHComboCounter.ChallengeComboList.AddRange(combo);
+                BHComboCounter.ChallengeComboList.Add(combo[0]);
+                run.StepUntil(() => BHMatch.observer.arcadeWins == 1, 300);
+            }
+        }
+
+        [Fact]
+        public void KhaisElbowDropMovesOnceAndMaisArmorCutsTheDamage()
+        {
+            using (GameRun run = Fight.ToMainMenu(trial: false))
+            {
+                BHMatch match = Fight.Versus(run, BHCharSelect.KHAI_INDEX, BHCharSelect.MAI_INDEX);
+                BHFighterBase khai = Fight.Fighters(match)[0];
+                BHMai mai = (BHMai)Fight.Fighters(match)[1];
+
+                // A jump, then quarter circle back and light punch in the air: the drop moves
+                // Khai 50 forward once.
+                run.Press(Buttons.DPadUp);
+                Fight.Motion(run, PlayerIndex.One, new[] { Buttons.DPadDown }, new[] { Buttons.DPadDown, Buttons.DPadLeft },
+                    new[] { Buttons.DPadLeft }, new[] { Buttons.DPadLeft, Buttons.X });
+                run.StepUntil(() => khai.CurrentState == 2020, 60);
+                float start = khai.Position.X;
+                run.StepUntil(() => khai.CurrentState != 2020, 300);
+                Assert.Equal(start + 50 * khai.Side, khai.Position.X, 1);
+
+                // Under armor a hit takes 35% of the health it takes without.
+                Fight.HitUntil(run, PlayerIndex.One, khai, () => mai.Health < BHFighterBase.Max_Health);
+                float fullHit = BHFighterBase.Max_Health - mai.Health;
+                run.Step(60);
+                float before = mai.Health;
+                Fight.HitUntil(run, PlayerIndex.One, khai, () =>
+                {
+                    mai.Energy = BHFighterBase.Max_Energy;
+                    mai.superArmorOn = true;
+                    return mai.Health < before;
+                });
+                Assert.Equal(fullHit * .35f, before - mai.Health, 1);
+            }
+        }
+
+        [Fact]
+        public void ProjectilesShowNoHitBoxOutsideTheCollisionView()
+        {
+            using (GameRun run = Fight.ToMainMenu(trial: false))
+            {
+                BHMatch match = Fight.Versus(run, BHCharSelect.KHAI_INDEX, BHCharSelect.MAI_INDEX);
+                BHProjectile whirlwind = (BHProjectile)GameRun.Field(Fight.Fighters(match)[0], "whirlwindProjectile");
+                BHProjectile water = Fight.Fighters(match)[1].Projectiles[0];
+                int white = Fight.PixelsOf(run, Color.White);
+
+                // Khai's whirlwind: forward, down, down-forward, then forward and light punch.
+                Fight.Motion(run, PlayerIndex.One, new[] { Buttons.DPadRight }, new[] { Buttons.DPadDown },
+                    new[] { Buttons.DPadDown, Buttons.DPadRight }, new[] { Buttons.DPadRight, Buttons.X });
+                run.StepUntil(() => whirlwind.Active, 60);
+                run.Step(1);
+                Assert.True(Fight.PixelsOf(run, Color.White) - white < 1000, "a white box covers the whirlwind");
+
+                // Mai's water, facing left: quarter circle back and light punch.
+                Fight.Motion(run, PlayerIndex.Two, new[] { Buttons.DPadDown }, new[] { Buttons.DPadDown, Buttons.DPadRight },
+                    new[] { Buttons.DPadRight }, new[] { Buttons.DPadRight, Buttons.X });
+                run.StepUntil(() => water.Active, 60);
+                run.Step(1);
+                Assert.Equal(0, Fight.PixelsOf(run, Color.LightBlue));
+            }
+        }
+
+        [Fact]
+        public void BryansSphereGrowsOnceEachFrame()
+        {
+            using (GameRun run = Fight.ToMainMenu(trial: false))
+            {
+                BHMatch match = Fight.Practice(run, 3, BHCharSelect.BRYAN_INDEX);
+                BHProjectile sphere = (BHProjectile)GameRun.Field(Fight.Fighters(match)[0], "projAntiAir");
+
+                // Forward, down, down-forward, then forward and light kick.
+                Fight.Motion(run, PlayerIndex.One, new[] { Buttons.DPadRight }, new[] { Buttons.DPadDown },
+                    new[] { Buttons.DPadDown, Buttons.DPadRight }, new[] { Buttons.DPadRight, Buttons.A });
+                run.StepUntil(() => sphere.Active, 60);
+                int frame = -1;
+                float scale = 1;
+                while (sphere.Active)
+                {
+                    run.Step(1);
+                    int nowFrame = (int)GameRun.Field(sphere, "curFrame");
+                    float now = (float)GameRun.Field(sphere, "scale");
+                    if (nowFrame == frame)
+                    {
+                        Assert.Equal(scale, now);
+                    }
+                    frame = nowFrame;
+                    scale = now;
+                }
+                Assert.True(scale > 1.2f);
             }
         }
 
@@ -454,13 +586,8 @@ namespace BattleHigh.Tests
                 Assert.False(rock.Active);
 
                 // Quarter circle back and light punch throws the rock.
-                foreach (Buttons[] step in new[] { new[] { Buttons.DPadDown }, new[] { Buttons.DPadDown, Buttons.DPadLeft },
-                    new[] { Buttons.DPadLeft }, new[] { Buttons.DPadLeft, Buttons.X } })
-                {
-                    Pad.Hold(PlayerIndex.One, step);
-                    run.Step(3);
-                }
-                Pad.Release(PlayerIndex.One);
+                Fight.Motion(run, PlayerIndex.One, new[] { Buttons.DPadDown }, new[] { Buttons.DPadDown, Buttons.DPadLeft },
+                    new[] { Buttons.DPadLeft }, new[] { Buttons.DPadLeft, Buttons.X });
                 run.StepUntil(() => rock.Active, 120);
                 run.StepUntil(() => !rock.Active, 600);
                 Assert.True(dummy.Health < BHFighterBase.Max_Health);

@@ -1,6 +1,7 @@
 using System;
 using BattleHighSB;
 using BattleHighSB.Menu;
+using BattleHighLibraryTwo;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -84,6 +85,33 @@ namespace BattleHigh.Tests
                 Assert.Null(GameRun.Field(journal, "ending"));
                 run.Press(Buttons.DPadUp);
                 Assert.Equal("Backstory Entry!", GameRun.Field(journal, "caption"));
+            }
+        }
+
+        [Fact]
+        public void AnEndingWithFewerDialogueSetsOrNoAnimationPlaysThrough()
+        {
+            using (GameRun run = Fight.ToMainMenu(trial: false))
+            {
+                GameObserver.UpdateJournal(": " + " Completed Arcade Mode with Mai", "Mai");
+                BHJournal journal = OpenJournal(run);
+                run.Press(Buttons.DPadDown);
+                BHFighterEndingData data = run.Root.contentImage.Load<BHFighterEndingData>("Characters\\Mai\\Ending\\MaiEnding");
+                string[] files = data.FlashDataFiles;
+                string[][] dialogue = data.Dialogue;
+
+                // One dialogue set for two animations, then no animation file at all.
+                foreach (bool animated in new[] { true, false })
+                {
+                    data = run.Root.contentImage.Load<BHFighterEndingData>("Characters\\Mai\\Ending\\MaiEnding");
+                    data.FlashDataFiles = animated ? files : new[] { "" };
+                    data.Dialogue = animated ? new[] { dialogue[0] } : dialogue;
+                    run.Press(Buttons.A);
+                    Assert.NotNull(run.Find<BHEnding>());
+                    run.StepUntil(() => run.Find<BHEnding>() == null, 3600);
+                    run.Step(2);
+                    Assert.Null(GameRun.Field(journal, "ending"));
+                }
             }
         }
     }

@@ -47,6 +47,18 @@ namespace BattleHigh.Tests
         }
 
         [Fact]
+        public void PadFourCanStartTheGameFromTheTitle()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Press(PlayerIndex.Four, Buttons.Start);
+                run.StepUntil(() => run.Find<BHMainMenu>() != null, 10);
+                Assert.Equal(PlayerIndex.Four, BHRoot.ControllingPlayer);
+                BHRoot.ControllingPlayer = BHRoot.SubPlayer = PlayerIndex.One;
+            }
+        }
+
+        [Fact]
         public void TheWheelTurnsWithAClickAndBackQuits()
         {
             using (GameRun run = StartToMainMenu())
@@ -220,6 +232,27 @@ namespace BattleHigh.Tests
                 run.Press(Buttons.A);
                 run.StepUntil(() => BHSaveLoad.GameData.Difficulty == 5);
                 run.StepUntil(() => Shown(options, 0) == "5");
+            }
+        }
+
+        [Fact]
+        public void AfterACorruptSaveLoadsAsDefaultsTheNextSaveKeepsWhatWasPlayed()
+        {
+            using (GameRun run = new GameRun(trial: false))
+            {
+                string file = Path.Combine(run.SaveRoot, "BattleHigh", "SaveData.xml");
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.WriteAllText(file, "<BHGameData>");
+                run.Press(Buttons.Start);
+                run.StepUntil(() => run.Find<BHMainMenu>() != null);
+                BHOptionsMenu options = OpenOptions(run);
+                run.StepUntil(() => !((System.Threading.Thread)GameRun.Field(BHRoot.GlobalSaveLoad, "_thread")).IsAlive);
+                Assert.Equal(4, BHSaveLoad.GameData.Difficulty);
+
+                run.Press(Buttons.DPadRight);
+                run.Repeat(Buttons.DPadDown, 5);
+                run.Press(Buttons.A);
+                run.StepUntil(() => File.ReadAllText(file).Contains("<Difficulty>5</Difficulty>"));
             }
         }
 

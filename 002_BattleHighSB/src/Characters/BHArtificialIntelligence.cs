@@ -321,10 +321,10 @@ namespace BattleHighSB.Characters
             if (_opponentCheckTime < 0)
             {
                 _opponentCheckUpdate(this, _fakeInput, gameTime);
-                // With the reset constant at 4, the upper bound is Difficulty minus 4. At
-                // difficulty 6 the next opponent check comes after 0 to 2 units, and this timer
-                // also runs down Difficulty times faster than real time.
-                _opponentCheckTime = _random.RandFloat(0, this.Difficulty - OPPONENT_CHECK_RESET_TIME);
+                // The next opponent check comes after 0 to 4 units. This timer runs down
+                // Difficulty times faster than real time, so at difficulty 8 that is at most half a
+                // second, and higher difficulty means more frequent checks.
+                _opponentCheckTime = _random.RandFloat(0, OPPONENT_CHECK_RESET_TIME);
             }
 
             if (_offenseCheckTime < 0)

@@ -13,7 +13,7 @@ namespace BattleHighSB.Characters
     {
         public override bool IsAI()
         {
-            return false;
+            return true;
         }
 
         Dictionary<BHInputButtons, BHFakeInputState> dict;

@@ -57,10 +57,10 @@ namespace BattleHighSB.Characters
         }
 
         /// <summary>
-        /// Note that the base class, which reads a real pad, reports true, and the AI-fed subclass
-        /// reports false.
+        /// The base class reads a real pad, so it reports false; the code-fed subclass reports
+        /// true.
         /// </summary>
-        public virtual bool IsAI() { return true; }
+        public virtual bool IsAI() { return false; }
 
         public GamePadState PreState
         {

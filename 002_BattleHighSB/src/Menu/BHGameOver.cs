@@ -78,9 +78,10 @@ namespace BattleHighSB.Menu
 
             if (_input.CheckGamePadPress(Buttons.A) || _input.CheckGamePadPress(Buttons.Start) || _input.CheckGamePadPress(Buttons.Back) || _input.CheckGamePadPress(Buttons.B))
             {
-                // This runs before _timer.Update, so a press and a timer expiry in the same frame
-                // could both call ExitGameOver.
+                // This runs before _timer.Update, so the update ends here and a timer expiry in the
+                // same frame cannot call ExitGameOver a second time.
                 ExitGameOver();
+                return;
             }
 
             _timer.Update(gameTime);

@@ -134,6 +134,7 @@ namespace BattleHighSB.Menu
             Game.Components.Remove(this);
             // Update still runs to its end after this, so the slide step may run once more on a
             // disposed component.
+            _input.Dispose();
             Dispose(true);
         }
         BHInput _input;

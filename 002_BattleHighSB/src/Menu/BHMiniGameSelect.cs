@@ -208,14 +208,15 @@ namespace BattleHighSB.Menu
                 0
                 );
             {
-                // Source cells are 320 by 184, spaced 390 apart in the icon sheet starting at x
-                // 90; icon 2 is drawn from x 870.
+                // Draw takes the destination first: src is where each icon goes on screen, 320 by
+                // 184 and 390 apart from x 90 at y 120, so the row is centred; icon 2 is at x 870.
                 var src = new Rectangle(90, 120, 320, 184);
                 var rect = new Rectangle(0, 0, 320, 184);
                 for (int i = 0; i < 3; ++i)
                 {
                     src.X = 90 + (320 + 70) * i;
-                    // Destinations sit side by side at x 0, 320 and 640 with no gap.
+                    // rect is the icon's cell in the sheet; the cells sit side by side at x 0, 320
+                    // and 640 with no gap.
                     rect.X = (320) * i;
                     sb.Draw(icons, src, rect, _menuList.CurrentCol == i ? Color.White : Color.Gray);
  

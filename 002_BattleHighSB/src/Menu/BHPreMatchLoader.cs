@@ -132,7 +132,8 @@ namespace BattleHighSB.Menu
                     {
                         manager.Unload();
                         // Set to 100 with readyToPlay still false and Ending null, so Update
-                        // neither starts a match nor shows an ending.
+                        // neither starts a match nor shows an ending: once this thread has ended,
+                        // it goes back to the main menu, on the game's thread.
                         percentLoaded = 100;
                         new BHMainMenu(Game);
                         if (BHMatch.observer != null)
@@ -144,8 +145,6 @@ namespace BattleHighSB.Menu
                         {
                             BHFighterBase.Match.Dispose();
                         }
-                        Game.Components.Add(new BHMainMenu(Game));
-                        BHDemoReminder reminder = new BHDemoReminder(Game, new Vector2(640 - BHDemoReminder.DemoTexture.Width / 2f, 0), new Vector2(640 - BHDemoReminder.DemoTexture.Width / 2f, 400), 7.5f);
                         return;
                     }
 
@@ -396,6 +395,16 @@ namespace BattleHighSB.Menu
                     Game.Components.Remove(this);
                     Game.Components.Add(Ending);
                     this.Dispose();
+                }
+                else if (!loadThread.IsAlive && !readyToPlay && Ending == null)
+                {
+                    // The trial stop: the thread ended with neither a match nor an ending (both
+                    // read again once it has ended), so the main menu and the demo reminder
+                    // replace the loader.
+                    Game.Components.Remove(this);
+                    this.Dispose();
+                    Game.Components.Add(new BHMainMenu(Game));
+                    BHDemoReminder reminder = new BHDemoReminder(Game, new Vector2(640 - BHDemoReminder.DemoTexture.Width / 2f, 0), new Vector2(640 - BHDemoReminder.DemoTexture.Width / 2f, 400), 7.5f);
                 }
             }
         }

@@ -38,8 +38,10 @@ namespace BattleHighSB.Menu
         public BHSaveLoad()
         {
             // The title reads GameData as soon as it asks for the load that runs on a worker
-            // thread, so defaults stand in until the load finishes.
+            // thread, so defaults stand in until the load finishes. They are the game data in
+            // play from here on, so a save without a successful load keeps what was played.
             GameData = NewData();
+            _hasGameData = true;
         }
 
         //Calls on Multithread
@@ -133,10 +135,10 @@ namespace BattleHighSB.Menu
                             string filename = "SaveData.xml";
                             // FileMode.Create overwrites any earlier save file rather than
                             // appending to it.
-                            Stream st = container.OpenFile(filename, FileMode.Create);
+                            using Stream st = container.OpenFile(filename, FileMode.Create);
                             XmlSerializer se = new XmlSerializer(typeof(BHGameData));
 
-                            // A save before any successful load or save writes fresh defaults, not
+                            // A save before there is any game data writes fresh defaults, not
                             // whatever GameData currently holds.
                             if (!_hasGameData)
                                 GameData = NewData();
@@ -196,7 +198,7 @@ namespace BattleHighSB.Menu
                                 return;
                             }
 
-                            Stream st = container.OpenFile(filename, FileMode.Open, FileAccess.Read);
+                            using Stream st = container.OpenFile(filename, FileMode.Open, FileAccess.Read);
                             XmlSerializer se = new XmlSerializer(typeof(BHGameData));
                             GameData = (BHGameData)se.Deserialize(st);
 

@@ -74,7 +74,7 @@ namespace BattleHighSB.Menu
             // Poll pads One to Four in order; the lowest-numbered pad pressing Start on the same
             // frame wins.
             counter++;
-            for (PlayerIndex i = 0; i <= PlayerIndex.Three; i++)
+            for (PlayerIndex i = 0; i <= PlayerIndex.Four; i++)
             {
                 if (GamePad.GetState(i).Buttons.Start == ButtonState.Pressed)
                 {

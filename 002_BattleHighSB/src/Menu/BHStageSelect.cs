@@ -172,6 +172,8 @@ namespace BattleHighSB.Menu
                         BHCharSelect charSelect = new BHCharSelect(Game, modeType, false);
                         Game.Components.Add(charSelect);
                         this.Dispose();
+                        // The disposed inputs are read no more, and no match follows.
+                        return;
                     }
                 }
             }

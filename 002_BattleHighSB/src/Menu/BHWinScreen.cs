@@ -257,9 +257,9 @@ namespace BattleHighSB.Menu
             quoteTime = Math.Min(quoteTime + e, endQBTime);
             winnerTime = Math.Min(winnerTime + e, endTime);
             portraitTime = Math.Min(portraitTime + e, endTime);
-            // The name clock is capped at endQBTime, not endTime, so charNameLerp stops at about
-            // 0.82. The name never quite reaches its end position, full scale or full opacity.
-            charNameTime = Math.Min(charNameTime + e, endQBTime);
+            // The name clock shares endTime with charNameLerp, so the name reaches its end
+            // position, full scale and full opacity.
+            charNameTime = Math.Min(charNameTime + e, endTime);
 
             if (input.CheckGamePadPress(Buttons.Start) || 
                 input.CheckGamePadPress(Buttons.A) ||

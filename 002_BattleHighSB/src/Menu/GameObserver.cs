@@ -384,7 +384,9 @@ namespace BattleHighSB.Menu
 						CHALLENGE_counter++;
 						if (CHALLENGE_counter >= controllingCharExtras.ChallengeCombos[challengeIndex].Length)
 						{
+							// Later inputs do not count once the whole combo is matched.
 							successTime = SuccessTimeSet;
+							break;
 						}
 					}
 				}

@@ -104,7 +104,8 @@ namespace BattleHighSB.Characters.Individual
                     Color.White, 0f, Vector2.Zero, 1f,
                                  player.Mirror, player.Depth - 0.015f);
 
-                spriteBatch.Draw(BHRoot.pixel, Bounds, Color.LightBlue);
+                if (Menu.BHPauseMenu.ViewCollisions && BHFighterBase.Match.modeType == Menu.BHModeType.Training)
+                    spriteBatch.Draw(BHRoot.pixel, Bounds, Color.LightBlue);
             }
         }
         /// <summary>

@@ -48,6 +48,7 @@ namespace BattleHighSB.Characters.Individual
                 #region Animation and Scale Timing Update
 
                 float elapsedTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
+                int frameBefore = curFrame;
 
                 //Update frame
                 BHFighterBase.SimpleAnimUpdate(elapsedTime, false, ref ANIM, ref player, ref curTime, ref frameRate, ref curFrame);
@@ -60,8 +61,11 @@ namespace BattleHighSB.Characters.Individual
                 }
                 else if (curFrame > 2)
                 {
-                    //Sphere increases in size every frame
-                    scale += scaleFactor; scaleFactor -= 0.005f;
+                    //Sphere increases in size every frame, once when the frame changes
+                    if (curFrame != frameBefore)
+                    {
+                        scale += scaleFactor; scaleFactor -= 0.005f;
+                    }
                     //Change bounds
                     Bounds.X = (int)this.Location.X - (int)(74.0f * scale);
                     // These offsets match the draw origin (74, 107) so the box stays lined up with
@@ -142,7 +146,8 @@ namespace BattleHighSB.Characters.Individual
                 spriteBatch.Draw(spriteSheet.Texture, Location, spriteSheet.GetRectangle(spriteSheet.Animations[ANIM][curFrame]), Color.White, 0.0f,
                     origin, scale, player.Mirror, player.Depth - 0.01f);
 
-                spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
+                if (Menu.BHPauseMenu.ViewCollisions && BHFighterBase.Match.modeType == Menu.BHModeType.Training)
+                    spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
 
                 #endregion
             }

@@ -147,8 +147,10 @@ namespace BattleHighSB.Characters.Individual
                     curColor, 0f, Vector2.Zero, 1f,
                                  player.Mirror, player.Depth - 0.01f);
 
-                // Draws the hitbox as a tinted rectangle over the sprite.
-                spriteBatch.Draw(BHRoot.pixel, Bounds, curColor);
+                // In Training with collisions shown, the hitbox is drawn as a tinted rectangle over
+                // the sprite.
+                if (Menu.BHPauseMenu.ViewCollisions && BHFighterBase.Match.modeType == Menu.BHModeType.Training)
+                    spriteBatch.Draw(BHRoot.pixel, Bounds, curColor);
             }
         }
         public override void UpdatePosition()

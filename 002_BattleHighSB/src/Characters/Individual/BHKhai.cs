@@ -286,9 +286,9 @@ namespace BattleHighSB.Characters.Individual
             else
                 boundingIndex = 1;
 
-            // Frame 12 is the drop itself. This block must run only on that frame, because it
-            // moves Khai forward once.
-            if (animCurrentFrame == 12)
+            // Frame 12 is the drop itself. This block must run only once on that frame, because
+            // it moves Khai forward once; gravity is still zero from the wind-up until it runs.
+            if (animCurrentFrame == 12 && gravity == 0)
             {
                 // Position.Y is capped at 200 so the elbow never starts from lower than that on
                 // screen. A higher starting point is kept as it is.

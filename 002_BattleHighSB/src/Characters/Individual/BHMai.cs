@@ -131,9 +131,9 @@ namespace BattleHighSB.Characters.Individual
             {
                 // Only decreases are scaled while armor is on. A value above current health is
                 // written unchanged, so healing is never reduced.
-                if (superArmorOn && base.Health < value)
+                if (superArmorOn && value < base.Health)
                 {
-                    float diff = value - base.Health;
+                    float diff = base.Health - value;
                     diff *= .35f;
                     value = base.Health - diff;
                     base.Health = value;

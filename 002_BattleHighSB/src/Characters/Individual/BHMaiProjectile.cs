@@ -43,6 +43,9 @@ namespace BattleHighSB.Characters.Individual
                 // matches this update.
                 BHFighterBase.SimpleAnimUpdate(elapsedTimeInSeconds, true, ref BHMaiProjectile.ANIM, ref player, ref curTime, ref animRate, ref curFrame);
                 this.UpdatePosition();
+                // Leaving the stage destroys the shot, and then nothing more is checked.
+                if (!this.Active)
+                    return;
 
                 // Opposing projectiles are checked before the opponent. A clash cancels the shot,
                 // and it cannot also land a hit in the same frame.
@@ -85,7 +88,8 @@ namespace BattleHighSB.Characters.Individual
             if (this.Active)
             {
                 spriteBatch.Draw(spriteSheet.Texture, this.Location, spriteSheet.GetRectangle(spriteSheet.Animations[BHMaiProjectile.ANIM][curFrame]), this.curColor, 0f, Vector2.Zero, 1f, SpriteEffects.None, this.player.Depth - 0.01f);
-                spriteBatch.Draw(BHRoot.pixel, this.Bounds, Color.LightBlue);
+                if (Menu.BHPauseMenu.ViewCollisions && BHFighterBase.Match.modeType == Menu.BHModeType.Training)
+                    spriteBatch.Draw(BHRoot.pixel, this.Bounds, Color.LightBlue);
             }
         }
 
