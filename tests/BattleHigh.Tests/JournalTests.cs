@@ -85,17 +85,8 @@ namespace BattleHigh.Tests
                 Assert.Null(GameRun.Field(journal, "ending"));
                 run.Press(Buttons.DPadUp);
                 Assert.Equal("Backstory Entry!", GameRun.Field(journal, "caption"));
-            }
-        }
-
-        [Fact]
-        public void AnEndingWithFewerDialogueSetsOrNoAnimationPlaysThrough()
-        {
-            using (GameRun run = Fight.ToMainMenu(trial: false))
-            {
-                GameObserver.UpdateJournal(": " + " Completed Arcade Mode with Mai", "Mai");
-                BHJournal journal = OpenJournal(run);
                 run.Press(Buttons.DPadDown);
+
                 BHFighterEndingData data = run.Root.contentImage.Load<BHFighterEndingData>("Characters\\Mai\\Ending\\MaiEnding");
                 string[] files = data.FlashDataFiles;
                 string[][] dialogue = data.Dialogue;
