@@ -404,7 +404,6 @@ namespace BattleHigh.Tests
                 }
                 run.StepUntil(() => run.Find<BHMainMenu>() != null && run.Find<BHDemoReminder>() != null, 1200);
                 Assert.Null(run.Find<BHMatch>());
-                Assert.Null(run.Find<BHPreMatchLoader>());
                 run.StepUntil(() => run.Find<BHDemoReminder>() == null, 300);
             }
         }

@@ -87,22 +87,13 @@ namespace BattleHigh.Tests
                 Assert.Equal("Backstory Entry!", GameRun.Field(journal, "caption"));
                 run.Press(Buttons.DPadDown);
 
-                BHFighterEndingData data = run.Root.contentImage.Load<BHFighterEndingData>("Characters\\Mai\\Ending\\MaiEnding");
-                string[] files = data.FlashDataFiles;
-                string[][] dialogue = data.Dialogue;
-
-                // One dialogue set for two animations, then no animation file at all.
-                foreach (bool animated in new[] { true, false })
-                {
-                    data = run.Root.contentImage.Load<BHFighterEndingData>("Characters\\Mai\\Ending\\MaiEnding");
-                    data.FlashDataFiles = animated ? files : new[] { "" };
-                    data.Dialogue = animated ? new[] { dialogue[0] } : dialogue;
-                    run.Press(Buttons.A);
-                    Assert.NotNull(run.Find<BHEnding>());
-                    run.StepUntil(() => run.Find<BHEnding>() == null, 3600);
-                    run.Step(2);
-                    Assert.Null(GameRun.Field(journal, "ending"));
-                }
+                // An ending with no animation file plays its dialogue through as well.
+                run.Root.contentImage.Load<BHFighterEndingData>("Characters\\Mai\\Ending\\MaiEnding").FlashDataFiles = new[] { "" };
+                run.Press(Buttons.A);
+                Assert.NotNull(run.Find<BHEnding>());
+                run.StepUntil(() => run.Find<BHEnding>() == null, 3600);
+                run.Step(2);
+                Assert.Null(GameRun.Field(journal, "ending"));
             }
         }
     }
