@@ -266,6 +266,14 @@ namespace BattleHighSB
         /// does not.
         /// </summary>
         protected Vector2 camCenter;
+        /// <summary>
+        /// The hit-box debug overlay, for the match and the projectiles, shows only in Training
+        /// with collisions switched on.
+        /// </summary>
+        public bool ShowCollisions
+        {
+            get { return BHPauseMenu.ViewCollisions && modeType == BHModeType.Training; }
+        }
         public bool IsInGamePlay
         {
             // True only in live fighting. Training and Challenge enter this state straight from
@@ -512,8 +520,8 @@ namespace BattleHighSB
 
         /// <summary>
         /// Restores the frame rate changed by a KO and stops the music. It disposes the render
-        /// targets, the stage, the input devices and the sound instances, and records Arcade clears. It then unloads both
-        /// shared content managers.
+        /// targets, the stage, the input devices and the sound instances, and records Arcade
+        /// clears. It then unloads both shared content managers.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
@@ -1388,7 +1396,7 @@ namespace BattleHighSB
 
             #region Attack Boxes Drawn
             // Debug overlay, only in Training with collisions switched on.
-            if (BHPauseMenu.ViewCollisions && modeType == BHModeType.Training)
+            if (ShowCollisions)
             {
                 sb.Begin(
                     SpriteSortMode.BackToFront,

@@ -245,7 +245,7 @@ namespace BattleHigh.Tests
                 File.WriteAllText(file, "<BHGameData>");
                 run.Press(Buttons.Start);
                 run.StepUntil(() => run.Find<BHMainMenu>() != null);
-                BHOptionsMenu options = OpenOptions(run);
+                OpenOptions(run);
                 run.StepUntil(() => !((System.Threading.Thread)GameRun.Field(BHRoot.GlobalSaveLoad, "_thread")).IsAlive);
                 Assert.Equal(4, BHSaveLoad.GameData.Difficulty);
 

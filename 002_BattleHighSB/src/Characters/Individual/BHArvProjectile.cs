@@ -83,7 +83,7 @@ namespace BattleHighSB.Characters.Individual
             // When the fighter is mirrored the sprite is rotated by pi instead of flipped, and it
             // is drawn just in front of the fighter's depth.
             spriteBatch.Draw(spriteSheet.Texture, Location, spriteSheet.GetRectangle(spriteSheet.Animations[ANIM][curFrame]), Color.White, player.Mirror == SpriteEffects.None ? 0.0f : MathHelper.Pi, origin, scale, SpriteEffects.None, player.Depth - 0.01f);
-            if (Menu.BHPauseMenu.ViewCollisions && BHFighterBase.Match.modeType == Menu.BHModeType.Training)
+            if (BHFighterBase.Match.ShowCollisions)
                 spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
         }
 

@@ -104,7 +104,7 @@ namespace BattleHighSB.Characters.Individual
                     Color.White, 0f, Vector2.Zero, 1f,
                                  player.Mirror, player.Depth - 0.015f);
 
-                if (Menu.BHPauseMenu.ViewCollisions && BHFighterBase.Match.modeType == Menu.BHModeType.Training)
+                if (BHFighterBase.Match.ShowCollisions)
                     spriteBatch.Draw(BHRoot.pixel, Bounds, Color.LightBlue);
             }
         }

@@ -149,7 +149,7 @@ namespace BattleHighSB.Characters.Individual
 
                 // In Training with collisions shown, the hitbox is drawn as a tinted rectangle over
                 // the sprite.
-                if (Menu.BHPauseMenu.ViewCollisions && BHFighterBase.Match.modeType == Menu.BHModeType.Training)
+                if (BHFighterBase.Match.ShowCollisions)
                     spriteBatch.Draw(BHRoot.pixel, Bounds, curColor);
             }
         }

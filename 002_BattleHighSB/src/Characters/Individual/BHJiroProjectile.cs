@@ -109,7 +109,7 @@ namespace BattleHighSB.Characters.Individual
                 #region Drawing with SpriteBatch
                 spriteBatch.Draw(spriteSheet.Texture, Location, spriteSheet.GetRectangle(spriteSheet.Animations[curAnim][curFrame]), Color.White, 0.0f,
                     Vector2.Zero, 1.0f, player.Mirror, player.Depth - 0.01f);
-                if (Menu.BHPauseMenu.ViewCollisions && BHFighterBase.Match.modeType == Menu.BHModeType.Training)
+                if (BHFighterBase.Match.ShowCollisions)
                     spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
 
                 #endregion

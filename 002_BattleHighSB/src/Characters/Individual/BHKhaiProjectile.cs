@@ -106,7 +106,7 @@ namespace BattleHighSB.Characters.Individual
 			{
 				spriteBatch.Draw(spriteSheet.Texture, Location, spriteSheet.GetRectangle(spriteSheet.Animations[ANIM][_curFrame]), Color.White, 0f, origin, 1f, player.Mirror, player.Depth - 0.01f);
 
-				if (Menu.BHPauseMenu.ViewCollisions && BHFighterBase.Match.modeType == Menu.BHModeType.Training)
+				if (BHFighterBase.Match.ShowCollisions)
 					spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
 			}
 		}

@@ -88,7 +88,7 @@ namespace BattleHighSB.Characters.Individual
             if (this.Active)
             {
                 spriteBatch.Draw(spriteSheet.Texture, this.Location, spriteSheet.GetRectangle(spriteSheet.Animations[BHMaiProjectile.ANIM][curFrame]), this.curColor, 0f, Vector2.Zero, 1f, SpriteEffects.None, this.player.Depth - 0.01f);
-                if (Menu.BHPauseMenu.ViewCollisions && BHFighterBase.Match.modeType == Menu.BHModeType.Training)
+                if (BHFighterBase.Match.ShowCollisions)
                     spriteBatch.Draw(BHRoot.pixel, this.Bounds, Color.LightBlue);
             }
         }

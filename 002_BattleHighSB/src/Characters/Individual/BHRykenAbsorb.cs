@@ -64,7 +64,7 @@ namespace BattleHighSB.Characters.Individual
             {
                 spriteBatch.Draw(spriteSheet.Texture, Location, spriteSheet.GetRectangle(spriteSheet.Animations[ANIM][curFrame]),
                     Color.White, 0, origin, 1, player.Mirror, player.Depth - .01f);
-                if (Menu.BHPauseMenu.ViewCollisions && BHFighterBase.Match.modeType == Menu.BHModeType.Training)
+                if (BHFighterBase.Match.ShowCollisions)
                     spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
             }
         }

@@ -60,7 +60,7 @@ namespace BattleHighSB.Characters.Individual
             if (!Active)
                 return;
             spriteBatch.Draw(spriteSheet.Texture, Location, spriteSheet.GetRectangle(spriteSheet.Animations[ANIM][curFrame]), Color.White, 0, origin, 1, player.Mirror, player.Depth - 0.01f);
-            if (Menu.BHPauseMenu.ViewCollisions && BHFighterBase.Match.modeType == Menu.BHModeType.Training)
+            if (BHFighterBase.Match.ShowCollisions)
                 spriteBatch.Draw(BHRoot.pixel, Bounds, Color.White);
         }
         
