@@ -74,8 +74,7 @@ namespace BattleHighLibrary.Helpers
                 throw new Exception("List must have at least one memeber");
             }
 
-            object answer = list[RandInt(0, index)];
-            return answer;
+            return list[RandInt(0, index)];
         }
 
         /// <summary>
