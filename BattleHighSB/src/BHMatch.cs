@@ -550,19 +550,19 @@ namespace BattleHighSB
             {
                 if (!BHSaveLoad.GameData.StoryData[observer.controllingCharExtras.CharIndex][(int)BHSaveLoad.CharMemories.Victory])
                 {
-                    GameObserver.UpdateJournal(": " + " Completed Arcade Mode with " + BHCharSelect.Modes[observer.controllingCharExtras.CharIndex], BHCharSelect.Modes[observer.controllingCharExtras.CharIndex]);
+                    GameObserver.UpdateJournal(": " + " Completed Arcade Mode with " + BHCharSelect.CharNames[observer.controllingCharExtras.CharIndex], BHCharSelect.CharNames[observer.controllingCharExtras.CharIndex]);
                     BHSaveLoad.GameData.StoryData[observer.controllingCharExtras.CharIndex][(int)BHSaveLoad.CharMemories.Victory] = true;
                 }
                 // Difficulty 8 is the level this code treats as the hardest.
                 if (BHSaveLoad.GameData.Difficulty == 8 && !BHSaveLoad.GameData.StoryData[observer.controllingCharExtras.CharIndex][(int)BHSaveLoad.CharMemories.HardVictory])
                 {
-                    GameObserver.UpdateJournal(": " + " Completed Arcade Mode on Hardest Difficulty with " + BHCharSelect.Modes[observer.controllingCharExtras.CharIndex], "HD_" + BHCharSelect.Modes[observer.controllingCharExtras.CharIndex]);
+                    GameObserver.UpdateJournal(": " + " Completed Arcade Mode on Hardest Difficulty with " + BHCharSelect.CharNames[observer.controllingCharExtras.CharIndex], "HD_" + BHCharSelect.CharNames[observer.controllingCharExtras.CharIndex]);
                     BHSaveLoad.GameData.StoryData[observer.controllingCharExtras.CharIndex][(int)BHSaveLoad.CharMemories.HardVictory] = true;
                 }
                 // Needs zero continues and difficulty at least 4.
                 if (observer.continuesUsed == 0 && BHSaveLoad.GameData.Difficulty >= 4 && !BHSaveLoad.GameData.StoryData[observer.controllingCharExtras.CharIndex][(int)BHSaveLoad.CharMemories.NoContinueVictory])
                 {
-                    GameObserver.UpdateJournal(": " + " Completed Arcade Mode Without Using Continues with " + BHCharSelect.Modes[observer.controllingCharExtras.CharIndex], "NC_" + BHCharSelect.Modes[observer.controllingCharExtras.CharIndex]);
+                    GameObserver.UpdateJournal(": " + " Completed Arcade Mode Without Using Continues with " + BHCharSelect.CharNames[observer.controllingCharExtras.CharIndex], "NC_" + BHCharSelect.CharNames[observer.controllingCharExtras.CharIndex]);
                     BHSaveLoad.GameData.StoryData[observer.controllingCharExtras.CharIndex][(int)BHSaveLoad.CharMemories.NoContinueVictory] = true;
                 }
                 foreach (string[] s in BHSaveLoad.GameData.Journal)

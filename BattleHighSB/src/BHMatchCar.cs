@@ -472,7 +472,7 @@ namespace BattleHighSB
                 ParticleSystem.AddParticles(
                     1,
                     BHRoot.hitSparkTempTexture,
-                    BHEffectSystem.random.RandFloat(CAR_ANIM_TIME, 0.3f),
+                    BHEffectSystem.random.RandFloat(0.1f, 0.3f),
                     hitParticlePosition,
                     sourceRand,
                     Vector2.Zero,
@@ -494,7 +494,7 @@ namespace BattleHighSB
                 ParticleSystem.AddParticles(
                     1,
                     BHRoot.hitSparkTempTexture,
-                    BHEffectSystem.random.RandFloat(CAR_ANIM_TIME, 0.3f),
+                    BHEffectSystem.random.RandFloat(0.1f, 0.3f),
                     hitParticlePosition,
                     sourceRand,
                     Vector2.Zero,

@@ -74,7 +74,7 @@ namespace BattleHighSB
     SoundEffect _sfxBarrelDestroy;
     SoundEffect _sfxChain;
 
-    Vector2[] Catman = new Vector2[4];
+    Vector2[] chainPoints = new Vector2[4];
 
     Vector4 PlayerBounds;
 
@@ -308,11 +308,11 @@ namespace BattleHighSB
       _yOffset += elapsedTime * _ySpeed;
 
       // Chain control points sampled at a quarter and three quarters of the current swing phase.
-      Catman[1].X = xCurve.Evaluate(_barrelVal * 0.25f);
-      Catman[1].Y = yCurve.Evaluate(_barrelVal * 0.25f);
-      Catman[2].X = xCurve.Evaluate(_barrelVal * .75f);
-      Catman[2].Y = yCurve.Evaluate(_barrelVal * .75f);
-      Catman[3] = _barrelPosition;
+      chainPoints[1].X = xCurve.Evaluate(_barrelVal * 0.25f);
+      chainPoints[1].Y = yCurve.Evaluate(_barrelVal * 0.25f);
+      chainPoints[2].X = xCurve.Evaluate(_barrelVal * .75f);
+      chainPoints[2].Y = yCurve.Evaluate(_barrelVal * .75f);
+      chainPoints[3] = _barrelPosition;
 
       // The chain curves get their middle and end keys moved each frame to follow the barrel;
       // tangents must be recomputed after any key change or the curve keeps the old shape.
@@ -613,7 +613,7 @@ namespace BattleHighSB
       base.DrawBackground(ref gameTime, ref sb);
       sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, null, camMatrix);
 
-      float height = 0;
+      float rotation = 0;
 
       Vector2 point1 = Vector2.Zero;
       Vector2 point2 = Vector2.Zero;
@@ -624,13 +624,13 @@ namespace BattleHighSB
         point2 = point1;
         point1.X = hACurve.Evaluate(frequency);
         point1.Y = MathHelper.SmoothStep(0, _barrelPosition.Y, frequency);
-        height = (float)Math.Atan2((point2.Y - point1.Y), (point2.X - point1.X)) + MathHelper.PiOver2;
+        rotation = (float)Math.Atan2((point2.Y - point1.Y), (point2.X - point1.X)) + MathHelper.PiOver2;
         sb.Draw(
           _chainTexture, 
           point1, 
           null, 
           Color.White, 
-          height, 
+          rotation, 
           Vector2.Zero, 1,
           SpriteEffects.None, 
           0);

@@ -43,15 +43,15 @@ namespace BattleHighSB.Characters
             _keyCollection = dict.Keys.ToArray();
         }
 
-        public void SetButtonState(BHInputButtons Buttons, BHFakeInputState state)
+        public void SetButtonState(BHInputButtons button, BHFakeInputState state)
         {
             // Ignores a release for a button that is already up, so SetAllUp does not create
             // release events for idle buttons.
             if (state == BHFakeInputState.Released
-                && dict[Buttons] == BHFakeInputState.Up)
+                && dict[button] == BHFakeInputState.Up)
                 return;
 
-            dict[Buttons] = state;
+            dict[button] = state;
         }
 
         public void SetAllUp()

@@ -2376,12 +2376,12 @@ namespace BattleHighSB.Characters
                 // blockState is 0 or 1, so only standing guard 2 stops it; None never connects;
                 // Unblockable always connects; anything else connects only when blockState is 0. A true
                 // result means the attack lands, which is why true calls HitByAttack.
-                bool opponentBlocking = atk.Target == BHAttackTargets.Low ? opponent.blockState % 2 == 0 :
+                bool attackConnects = atk.Target == BHAttackTargets.Low ? opponent.blockState % 2 == 0 :
                            (atk.Target == BHAttackTargets.Overhead ? opponent.blockState <= 1 :
                            (atk.Target == BHAttackTargets.None ? false :
                            (atk.Target == BHAttackTargets.Unblockable ? true : opponent.blockState == 0)));
 
-                if (opponentBlocking)
+                if (attackConnects)
                 {
                     opponent.HitByAttack(atk);
                 }

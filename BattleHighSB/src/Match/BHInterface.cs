@@ -21,7 +21,7 @@ namespace BattleHighSB.Match
         Vector2 healthOrigin = new Vector2(197, 24);
 
         Vector2 energySize = new Vector2(182, 40);
-        Vector2 originSize = new Vector2(197, 50);
+        Vector2 healthSize = new Vector2(197, 50);
 
         public BHInterface(Game game)
             : base(game)

@@ -25,7 +25,7 @@ namespace BattleHighSB.Menu
         /// Display names, indexed by the *_INDEX constants below; the same index selects save data,
         /// portraits and fighter assets, so order must stay in step with them.
         /// </summary>
-        public static readonly string[] Modes = new string[]{ "Jiro", "Shinji", "Kazuo", "Michelle", "Bryan",
+        public static readonly string[] CharNames = new string[]{ "Jiro", "Shinji", "Kazuo", "Michelle", "Bryan",
                                                               "Ryken", "Arvid", "Mai", "Khai", "H.W."};
         public const int JIRO_INDEX = 0;
         public const int SHINJI_INDEX = 1;
@@ -45,7 +45,7 @@ namespace BattleHighSB.Menu
         byte[] IconBlinks = new byte[2] { 0, 128 };
         Vector2[] topMessageMeasurements;
 
-        Vector2[] ModeOrigins = new Vector2[10];
+        Vector2[] CharNameOrigins = new Vector2[10];
         BHInput[] inputs = new BHInput[2];
         BHMenuList[] charLists = new BHMenuList[2];
         /// <summary>
@@ -94,9 +94,9 @@ namespace BattleHighSB.Menu
             }
             CharIconsPosition = new Vector2(0f, 120f);
             int i = 0;
-            foreach(string s in Modes)
+            foreach(string s in CharNames)
             {
-                ModeOrigins[i] = BHRoot.fontDebug.MeasureString(s) * .5f;
+                CharNameOrigins[i] = BHRoot.fontDebug.MeasureString(s) * .5f;
                 i++;
             }
             topMessageMeasurements = new Vector2[topMessage.Length];
@@ -338,7 +338,7 @@ namespace BattleHighSB.Menu
                     {
                         // Arcade goes straight to loading with no stage select, and records the
                         // character used and player 1's palette.
-                        GameObserver.UpdateJournal(":  Used " + Modes[playerChoices[0]] + " in Arcade Mode", Modes[playerChoices[0]] + "*");
+                        GameObserver.UpdateJournal(":  Used " + CharNames[playerChoices[0]] + " in Arcade Mode", CharNames[playerChoices[0]] + "*");
                         GameObserver.PlayerColor = playerPalettes[0];
                         BHPreMatchLoader preLoad = new BHPreMatchLoader(Game, modeType, data1, data2, _fromContinue);
                         Game.Components.Add(preLoad);
@@ -499,10 +499,10 @@ namespace BattleHighSB.Menu
                         1, i == 0 ? SpriteEffects.None : SpriteEffects.FlipHorizontally, .8f);
                     if (i == 0)
                     {
-                        sb.DrawString(BHRoot.fontLarge, BHCharSelect.Modes[charLists[i].CurrentChoice],
+                        sb.DrawString(BHRoot.fontLarge, BHCharSelect.CharNames[charLists[i].CurrentChoice],
                             new Vector2(BHRoot.RECT_TITLE_SAFE.X + 55, 80f),
                             Color.Black, 0f, Vector2.Zero, 1, SpriteEffects.None, .5f);
-                        sb.DrawString(BHRoot.fontLarge, BHCharSelect.Modes[charLists[i].CurrentChoice],
+                        sb.DrawString(BHRoot.fontLarge, BHCharSelect.CharNames[charLists[i].CurrentChoice],
                             new Vector2(BHRoot.RECT_TITLE_SAFE.X + 50, 75f),
                             Color.White, 0f, Vector2.Zero, 1, SpriteEffects.None, .4f);
                     }
@@ -510,12 +510,12 @@ namespace BattleHighSB.Menu
                     {
                         // Player 1's name uses its full width as origin, so it is right-aligned to
                         // the title-safe edge.
-                        sb.DrawString(BHRoot.fontLarge, BHCharSelect.Modes[charLists[i].CurrentChoice],
+                        sb.DrawString(BHRoot.fontLarge, BHCharSelect.CharNames[charLists[i].CurrentChoice],
                             new Vector2(BHRoot.RECT_TITLE_SAFE.Width - 45, 80f),
-                            Color.Black, 0f, BHRoot.fontLarge.MeasureString(BHCharSelect.Modes[charLists[i].CurrentChoice]) * new Vector2(1, 0), 1, SpriteEffects.None, .5f);
-                        sb.DrawString(BHRoot.fontLarge, BHCharSelect.Modes[charLists[i].CurrentChoice],
+                            Color.Black, 0f, BHRoot.fontLarge.MeasureString(BHCharSelect.CharNames[charLists[i].CurrentChoice]) * new Vector2(1, 0), 1, SpriteEffects.None, .5f);
+                        sb.DrawString(BHRoot.fontLarge, BHCharSelect.CharNames[charLists[i].CurrentChoice],
                             new Vector2(BHRoot.RECT_TITLE_SAFE.Width - 50, 75f),
-                            Color.White, 0f, BHRoot.fontLarge.MeasureString(BHCharSelect.Modes[charLists[i].CurrentChoice]) * new Vector2(1, 0), 1, SpriteEffects.None, .4f);
+                            Color.White, 0f, BHRoot.fontLarge.MeasureString(BHCharSelect.CharNames[charLists[i].CurrentChoice]) * new Vector2(1, 0), 1, SpriteEffects.None, .4f);
                     }
                     if (modeType == BHModeType.ExCar)
                     {

@@ -32,13 +32,13 @@ namespace BattleHighSB.Menu
             input = new BHInput(game, BHRoot.ControllingPlayer);
             // A single row of three mode ids, which are cast to BHModeType and matched in
             // DrawMiniGameDesc.
-            var test = new int[1][] {
-                new int[3] {110, 111, 112}
+            var modeChoices = new int[1][] {
+                new int[3] {(int)BHModeType.ExCar, (int)BHModeType.ExVolley, (int)BHModeType.ExBall}
             };
 
             // Eight single-item rows, one for each ball level, so only up and down move through
             // them.
-            var ballTest = new int[8][] {
+            var ballChoices = new int[8][] {
                 new int[1] {0},
                 new int[1] {1},
                 new int[1] {2},
@@ -48,8 +48,8 @@ namespace BattleHighSB.Menu
                 new int[1] {6},
                 new int[1] {7},
             };
-            _ballList = new BHMenuList(ballTest, true);
-            _menuList = new BHMenuList(test, true);
+            _ballList = new BHMenuList(ballChoices, true);
+            _menuList = new BHMenuList(modeChoices, true);
             // Ensures the extra-game score arrays exist before the level list reads them.
             if (BHSaveLoad.GameData.CarGameScores == null)
             {
@@ -208,17 +208,17 @@ namespace BattleHighSB.Menu
                 0
                 );
             {
-                // Draw takes the destination first: src is where each icon goes on screen, 320 by
+                // Draw takes the destination first: destRect is where each icon goes on screen, 320 by
                 // 184 and 390 apart from x 90 at y 120, so the row is centred; icon 2 is at x 870.
-                var src = new Rectangle(90, 120, 320, 184);
-                var rect = new Rectangle(0, 0, 320, 184);
+                var destRect = new Rectangle(90, 120, 320, 184);
+                var srcRect = new Rectangle(0, 0, 320, 184);
                 for (int i = 0; i < 3; ++i)
                 {
-                    src.X = 90 + (320 + 70) * i;
-                    // rect is the icon's cell in the sheet; the cells sit side by side at x 0, 320
+                    destRect.X = 90 + (320 + 70) * i;
+                    // srcRect is the icon's cell in the sheet; the cells sit side by side at x 0, 320
                     // and 640 with no gap.
-                    rect.X = (320) * i;
-                    sb.Draw(icons, src, rect, _menuList.CurrentCol == i ? Color.White : Color.Gray);
+                    srcRect.X = (320) * i;
+                    sb.Draw(icons, destRect, srcRect, _menuList.CurrentCol == i ? Color.White : Color.Gray);
  
                 }
             }

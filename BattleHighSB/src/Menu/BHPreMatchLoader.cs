@@ -191,7 +191,7 @@ namespace BattleHighSB.Menu
                                     mustChange = true;
                                     scores.Insert(i, BHMatch.observer.ARCADE_score);
                                     names.Insert(i, name);
-                                    string charName = BHCharSelect.Modes[BHMatch.observer.controllingCharExtras.CharIndex].Replace(".", "");
+                                    string charName = BHCharSelect.CharNames[BHMatch.observer.controllingCharExtras.CharIndex].Replace(".", "");
                                     chars.Insert(i, charName);
                                     if (i == 0)
                                     {
@@ -212,7 +212,7 @@ namespace BattleHighSB.Menu
                                 BHSaveLoad.GameData.ArcadeCharacters = chars.ToArray();
                             }
                         }
-                        Ending = new BHEnding(Game, BHCharSelect.Modes[BHMatch.observer.controllingCharExtras.CharIndex].Replace(".", ""), false);
+                        Ending = new BHEnding(Game, BHCharSelect.CharNames[BHMatch.observer.controllingCharExtras.CharIndex].Replace(".", ""), false);
                         percentLoaded = 100;
                         return;
                     }

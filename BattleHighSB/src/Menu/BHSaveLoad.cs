@@ -359,7 +359,7 @@ namespace BattleHighSB.Menu
                 dat.Journal[i] = new string[] { "--__--", string.Empty };
             dat.Journal[0][0] = "1:  Welcomed to Battle High";
             string date = " on " + DateTime.Now.ToLongDateString() + ".";
-            bool validFormat = false;
+            bool dateUnsupported = false;
             // The date is appended only if every character exists in fontMedium; otherwise a
             // single period ends the line, so drawing never meets an unsupported glyph.
             foreach (var v in date.ToCharArray())
@@ -367,11 +367,11 @@ namespace BattleHighSB.Menu
                 if (BHRoot.fontMedium.Characters.IndexOf(v) == -1)
                 {
                     dat.Journal[0][0] += ".";
-                    validFormat = true;
+                    dateUnsupported = true;
                     break;
                 }
             }
-            if (!validFormat)
+            if (!dateUnsupported)
                 dat.Journal[0][0] += date;
             dat.Journal[0][1] = "Backstory*";
             // Ten rows of four story flags and fifteen challenge flags each.

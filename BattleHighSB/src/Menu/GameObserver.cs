@@ -256,13 +256,13 @@ namespace BattleHighSB.Menu
 			// A journal entry is only written when the count lands exactly on 7 or 15, so each
 			// milestone is recorded once, at the win that reaches it.
 			if (numChallengesCompleted == 7)
-				newChallengeCompletion = ":  Completed 7 of " + BHCharSelect.Modes[controllingCharExtras.CharIndex] + "'s Challenges";
+				newChallengeCompletion = ":  Completed 7 of " + BHCharSelect.CharNames[controllingCharExtras.CharIndex] + "'s Challenges";
 			else if (numChallengesCompleted == 15)
-				newChallengeCompletion = ":  Completed All of " + BHCharSelect.Modes[controllingCharExtras.CharIndex] + "'s Challenges";
+				newChallengeCompletion = ":  Completed All of " + BHCharSelect.CharNames[controllingCharExtras.CharIndex] + "'s Challenges";
 			else
 				return;
 
-			UpdateJournal(newChallengeCompletion, "C" + numChallengesCompleted + "_" + BHCharSelect.Modes[controllingCharExtras.CharIndex]);
+			UpdateJournal(newChallengeCompletion, "C" + numChallengesCompleted + "_" + BHCharSelect.CharNames[controllingCharExtras.CharIndex]);
 		}
 
 		public static void UpdateJournal(string newUpdate, string subCheck)

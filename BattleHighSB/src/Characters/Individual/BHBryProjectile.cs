@@ -216,15 +216,14 @@ namespace BattleHighSB.Characters.Individual
                 float theta = (float)Math.Atan2(particleVSpeed.Y, particleVSpeed.X)
                                         + BHEffectSystem.random.RandFloat(-MathHelper.PiOver4, MathHelper.PiOver4);
 
-                // Despite its name, this vector is passed as the particle speed: half the random
-                // speed along theta.
-                Vector2 gravity = new Vector2(.5f * speed * (float)Math.Cos(theta),
+                // Passed as the particle speed: half the random speed along theta.
+                Vector2 velocity = new Vector2(.5f * speed * (float)Math.Cos(theta),
                                               .5f * speed * (float)Math.Sin(theta));
 
                 BHFighterBase.Match.ParticleSystem.AddParticles(1, BHRoot.hitSparkTwoTexture,
                                     BHEffectSystem.random.RandFloat(0.1f, 0.3f),
                                     particleLocation,
-                                    gravity,
+                                    velocity,
                                     BHEffectSystem.random.RandVec2(0f, -.073f, 0f, .095f),
                                     particleColor,
                                     new Vector2(BHEffectSystem.random.RandFloat(.125f,.5f)),

@@ -67,12 +67,12 @@ namespace BattleHighSB.Characters.Individual
 				// frame's checks, so the whirlwind blocks it, removing only easily destroyed ones.
 				if (_curFrame > 4 && _curFrame < 14)
 				{
-					foreach (BHProjectile bug in target.Projectiles)
+					foreach (BHProjectile proj in target.Projectiles)
 					{
-						if (bug.Active && bug.Bounds.Intersects(Bounds))
+						if (proj.Active && proj.Bounds.Intersects(Bounds))
 						{
-							if (bug.easyDestroy)
-								bug.Destroy();
+							if (proj.easyDestroy)
+								proj.Destroy();
 							return;
 						}
 					}

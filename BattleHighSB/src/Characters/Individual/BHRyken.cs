@@ -29,20 +29,20 @@ namespace BattleHighSB.Characters.Individual
 
         #region Attack Inputs
 
-        private const int DIRS_BACK = 16;
+        private const int DIRS_FORWARD = 16;
         private const int DIRS_DOWN = 4;
-        private const int DIRS_FORWARD = 2;
+        private const int DIRS_UP = 2;
         private int[][] SUPER_MOVE_INPUT = new int[2][]
         {
-            new int[] {DIRS_BACK, DIRS_FORWARD, 8, DIRS_DOWN, DIRS_BACK},
-            new int[] {DIRS_BACK, DIRS_DOWN, 8, DIRS_FORWARD, DIRS_BACK}
+            new int[] {DIRS_FORWARD, DIRS_UP, 8, DIRS_DOWN, DIRS_FORWARD},
+            new int[] {DIRS_FORWARD, DIRS_DOWN, 8, DIRS_UP, DIRS_FORWARD}
         };
         
         #endregion
 
         #region Private Fields
 
-        private int[] ANTI_AIR_INPUT = new int[]{ DIRS_BACK, DIRS_DOWN, DIRS_BACK };
+        private int[] ANTI_AIR_INPUT = new int[]{ DIRS_FORWARD, DIRS_DOWN, DIRS_FORWARD };
 
         private BHRykenAntiAir antiAirProjectile;
         private BHRykenAbsorb absorbProjectile;
