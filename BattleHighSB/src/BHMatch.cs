@@ -593,10 +593,8 @@ namespace BattleHighSB
         /// </summary>
         private void UnloadContentImage()
         {
-            ContentManager cm = ((BHRoot)Game).contentImage;
-            cm.Unload();
-            ContentManager cm1 = ((BHRoot)Game).contentAudio;
-            cm1.Unload();
+            ((BHRoot)Game).contentImage.Unload();
+            ((BHRoot)Game).contentAudio.Unload();
         }
 
         /// <summary>

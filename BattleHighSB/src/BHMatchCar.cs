@@ -105,7 +105,7 @@ namespace BattleHighSB
                 winner = fighters[0];
                 foreach (float f in carHealth)
                 {
-                    if ((float)f > 0)
+                    if (f > 0)
                     {
                         winner = null;
                         fighters[0].LoseRound();
@@ -121,7 +121,7 @@ namespace BattleHighSB
                 long carHealthBonus = 10000000000;
                 foreach (float f in carHealth)
                 {
-                    if ((float)f > 0) { carHealthBonus = 0; break; }
+                    if (f > 0) { carHealthBonus = 0; break; }
                 }
                 // Time bonus is ceil(1e8 * _finalTime / 45); for example, 22.5 s left gives
                 // 50,000,000. The combo bonus adds 10,000,000 per max-combo hit. The completion

@@ -257,7 +257,7 @@ namespace BattleHighSB
         // seconds left gives ceil(1E+08 * 33 / 99) = 33,333,334. Barrel bonus is 1E+08 per hit the
         // winner landed on the barrel.
         _scoreTallier.Start(
-          (long)Math.Ceiling(1E+08 * (_finalTime <= 99 ? (float)_finalTime / 99 : 0)),
+          (long)Math.Ceiling(1E+08 * (_finalTime <= 99 ? _finalTime / 99 : 0)),
           (long)Math.Ceiling(1E+08f * winner.HealthPercent),
           (long)Math.Ceiling(1E+08 * _numOfBarrelHits[winner.FighterIndex]),
           winner.isAI ? winner.opponent.Input.Super : winner.Input.Super,
@@ -396,7 +396,7 @@ namespace BattleHighSB
       // Near upright or near horizontal the two boxes split the barrel in halves from end to
       // middle; between 20 and 60 degrees, where a single box would take in much empty corner
       // space, they cover only the middle quarters.
-      float absAngle = (float)Math.Abs(_barrelAngle);
+      float absAngle = Math.Abs(_barrelAngle);
       if (absAngle < _narrowAngles[0] || absAngle > _narrowAngles[1])
       {
         MaxRect(0, 0, 2, 6, 7);

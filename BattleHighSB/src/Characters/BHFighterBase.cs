@@ -2428,7 +2428,7 @@ namespace BattleHighSB.Characters
                 case BHAttackTargets.Overhead:
                 case BHAttackTargets.High:
                     {
-                        hitParticlePosition = new Vector2(boundingBox.Center.X, (float)boundingBox.Top);
+                        hitParticlePosition = new Vector2(boundingBox.Center.X, boundingBox.Top);
                         break;
                     }
             }
@@ -2617,7 +2617,7 @@ namespace BattleHighSB.Characters
                 case BHAttackTargets.Overhead:
                 case BHAttackTargets.High:
                     {
-                        hitParticlePosition = new Vector2(boundingBox.Center.X, (float)boundingBox.Top);
+                        hitParticlePosition = new Vector2(boundingBox.Center.X, boundingBox.Top);
                         break;
                     }
             }
@@ -2892,8 +2892,7 @@ namespace BattleHighSB.Characters
         {
             // Throws if the choice list is empty; AIOffenseUpdate fills it first, and
             // AICounterUpdate guards for this.
-            int thisSet = ai.attackListToChooseFrom[ai.Random.RandInt(0, ai.attackListToChooseFrom.Count - 1)];
-            ai.attackChosen = thisSet;
+            ai.attackChosen = ai.attackListToChooseFrom[ai.Random.RandInt(0, ai.attackListToChooseFrom.Count - 1)];
             ai.attackListToChooseFrom.Clear();
             ai.qInputDelayOrder.Clear();
             ai.qInputOrder.Clear();

@@ -474,7 +474,7 @@ namespace BattleHighSB.Menu
                     titleIndex = 11;
                     break;
             }
-            sb.Draw(BHMainMenu.selections, new Vector2(640f, 50), new Rectangle?(BHMainMenu.ModesRects[titleIndex]), Color.White, 0.0f, new Vector2((float)(BHMainMenu.selections.Width * 0.5), 0.0f), 1f, SpriteEffects.None, 0.0f);
+            sb.Draw(BHMainMenu.selections, new Vector2(640f, 50), BHMainMenu.ModesRects[titleIndex], Color.White, 0.0f, new Vector2((float)(BHMainMenu.selections.Width * 0.5), 0.0f), 1f, SpriteEffects.None, 0.0f);
             for (int i = 0; i < charLists.Length; i++)
             {
                 if (charLists[i] != null)

@@ -124,7 +124,7 @@ namespace BattleHighSB.Menu
         {
             // Volume is stored as 0 to 100 and scaled to 0 to 1, e.g. 80 becomes 0.8.
             BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList,
-                BHRoot.GlobalSFXList.MenuSelect, (((float)BHSaveLoad.GameData.SFXVol / 100f)), -0.25f, 0f);
+                BHRoot.GlobalSFXList.MenuSelect, (BHSaveLoad.GameData.SFXVol / 100f), -0.25f, 0f);
 
             // Put the component back
             BHMainMenu mm = new BHMainMenu(Game);

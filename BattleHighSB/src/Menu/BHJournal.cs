@@ -97,14 +97,14 @@ namespace BattleHighSB.Menu
                 // Keeps the selection inside the eight-row window by scrolling it by one row.
                 if (journalList.CurrentChoice < topChoice)
                     topChoice--;
-                BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.MenuClick, (float)BHSaveLoad.GameData.SFXVol / 100f, -.1f, 0);
+                BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.MenuClick, BHSaveLoad.GameData.SFXVol / 100f, -.1f, 0);
             }
             if (input.CheckGamePadPress(Buttons.DPadDown) || input.CheckGamePadPress(Buttons.LeftThumbstickDown) || downHold > 32)
             {
                 journalList.moveDown();
                 if (journalList.CurrentChoice >= topChoice + ENTRIES_ON_DISPLAY)
                     topChoice++;
-                BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.MenuClick, (float)BHSaveLoad.GameData.SFXVol / 100f, -.1f, 0);
+                BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.MenuClick, BHSaveLoad.GameData.SFXVol / 100f, -.1f, 0);
             }
             // Element 1 of an entry decides its kind: empty is locked, '*' is a backstory, no '_'
             // is a movie, otherwise a colour.

@@ -357,7 +357,7 @@ namespace BattleHighSB.Menu
 				// starts from the carried arcade score, so it becomes the new total.
 				if (BHRoot.ControllingPlayer == BHRoot.SubPlayer)
 				{
-					ARCADE_score = (long)winner.Score;
+					ARCADE_score = winner.Score;
 					_wins[2]++;
 				}
 				else

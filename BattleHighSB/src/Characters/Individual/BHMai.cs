@@ -282,8 +282,8 @@ namespace BattleHighSB.Characters.Individual
             fsm.AddState(STATE_EXTEND_LIGHT, "EnterAttack", new object[] { "crys_extend_punch", 2f, STATE_IDLE }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_EXTEND_LIGHT) });
             fsm.AddState(STATE_EXTEND_HEAVY, "EnterAttack", new object[] { "crys_extend_punch", 2f, STATE_IDLE }, "ExitAttack", null, "UpdateAttack", new object[] { Parameters.GetAttackIndex(STATE_EXTEND_HEAVY) });
 
-            fsm.AddState(STATE_PROJ_LIGHT, "EnterAttack", new object[] { "crys_projectile", 2f, STATE_IDLE }, "ExitAttack", null, "UpdateProj", new object[] { (int)STATE_PROJ_LIGHT, true });
-            fsm.AddState(STATE_PROJ_HEAVY, "EnterAttack", new object[] { "crys_projectile", 2f, STATE_IDLE }, "ExitAttack", null, "UpdateProj", new object[] { (int)STATE_PROJ_HEAVY, false });
+            fsm.AddState(STATE_PROJ_LIGHT, "EnterAttack", new object[] { "crys_projectile", 2f, STATE_IDLE }, "ExitAttack", null, "UpdateProj", new object[] { STATE_PROJ_LIGHT, true });
+            fsm.AddState(STATE_PROJ_HEAVY, "EnterAttack", new object[] { "crys_projectile", 2f, STATE_IDLE }, "ExitAttack", null, "UpdateProj", new object[] { STATE_PROJ_HEAVY, false });
 
             fsm.AddState(STATE_SUPER_ARMOR, "EnterAttack", new object[] { "crys_super_armor", 2f, STATE_IDLE }, "ExitArmorForm", null, "UpdateArmorForm", null);
             fsm.AddState(STATE_SUPER_SPIKES, "EnterSuperSpikes", new object[] { "crys_wake_up", 2f, STATE_IDLE },  "ExitAttack", null, "UpdateSuperSpikes", new object[] { Parameters.GetAttackIndex(STATE_SUPER_SPIKES) });

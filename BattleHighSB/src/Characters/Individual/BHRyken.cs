@@ -234,7 +234,7 @@ namespace BattleHighSB.Characters.Individual
             // The launch is upward at 9.5 with gravity 0.4, drifting backwards at 2 against the
             // facing side.
             speed.Y = -9.5f;
-            speed.X = -2f * (float)Side;
+            speed.X = -2f * Side;
             gravity = 0.4f;
             // A maximum shadow length is kept for the whole airborne throw. ExitSuperThrow sets it
             // back to 0.
@@ -297,7 +297,7 @@ namespace BattleHighSB.Characters.Individual
                 superThrowState += 1;
                 opponent.Health -= 41.25f;
                 ComboCounter++;
-                hitParticlePosition = Vector2.Add(Position, new Vector2((float)(55 * Side), -121f));
+                hitParticlePosition = Vector2.Add(Position, new Vector2(55 * Side, -121f));
                 hitParticleColor = new Color(2, 45, 50);
                 Match.ParticleSystem.AddAction(CreateHitSpark);
                 // Freeze shrinks as hits go on: the first hit gives 11 * DEF_FREEZE, the eighth 4
@@ -374,9 +374,9 @@ namespace BattleHighSB.Characters.Individual
                                     teslaJuggle++;
                                 }
                             }
-                            BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks[sfxList[2]], (float)BHSaveLoad.GameData.SFXVol / 100f, -0f, Match.DeterminePanning(ref Position));
+                            BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks[sfxList[2]], BHSaveLoad.GameData.SFXVol / 100f, -0f, Match.DeterminePanning(ref Position));
                             antiAirState = 1;
-                            antiAirProjectile.Activate(Vector2.Add(topLeft, new Vector2((float)(Side * 90), 25f)), atk.ID);
+                            antiAirProjectile.Activate(Vector2.Add(topLeft, new Vector2(Side * 90, 25f)), atk.ID);
                             return;
                         }
                         break;
@@ -467,7 +467,7 @@ namespace BattleHighSB.Characters.Individual
             // The absorb field opens once, at frame 2, at topLeft and facing Side.
             if(absorbState == 0 && animCurrentFrame >= 2)
             {
-                BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks[sfxList[2]], (float)BHSaveLoad.GameData.SFXVol / 100f, -0f, Match.DeterminePanning(ref Position));
+                BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks[sfxList[2]], BHSaveLoad.GameData.SFXVol / 100f, -0f, Match.DeterminePanning(ref Position));
                 absorbState = 1;
                 absorbProjectile.Activate(topLeft, STATE_ABSORB, Side);
             }
@@ -481,7 +481,7 @@ namespace BattleHighSB.Characters.Individual
                     // The deflect field opens once, at frame 4.
                     if (animCurrentFrame >= 4)
                     {
-                        BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks[sfxList[2]], (float)BHSaveLoad.GameData.SFXVol / 100f, -0f, Match.DeterminePanning(ref Position));
+                        BHSFXList.AddSFXInstance(ref BHRoot.GlobalSFXList.SFXIntList, BHRoot.GlobalSFXList.Attacks[sfxList[2]], BHSaveLoad.GameData.SFXVol / 100f, -0f, Match.DeterminePanning(ref Position));
                         deflectState = 1;
                         deflectProjectile.Activate(topLeft, STATE_ABSORB, Side);
                         return;
