@@ -443,8 +443,8 @@ namespace BattleHighSB
             fighters[1].Position.X = CamCenter.X + 100;          // Right Side.
             #endregion
             // Ground line. It equals STAGE_RECT's default height of 324.
-            fighters[0].Position.Y = 324;
-            fighters[1].Position.Y = 324;
+            fighters[0].Position.Y = BHFighterBase.MAIN_LANGING_Y;
+            fighters[1].Position.Y = BHFighterBase.MAIN_LANGING_Y;
             // Side 1 faces right and -1 faces left, matching the left and right starting
             // positions.
             fighters[0].Side = 1;
@@ -1176,8 +1176,8 @@ namespace BattleHighSB
                     if (modeType == BHModeType.Challenge)
                     {
                         // In Challenge, gives the controlled fighter energy while that fighter's
-                        // own state equals the STATE_MATCH_INTRO value.
-                        if (fighters[((observer.controllingCharPlayerOne) ? 0 : 1)].fsm.State == STATE_MATCH_INTRO)
+                        // own state is STATE_IDLE.
+                        if (fighters[((observer.controllingCharPlayerOne) ? 0 : 1)].fsm.State == BHFighterBase.STATE_IDLE)
                             fighters[((observer.controllingCharPlayerOne) ? 0 : 1)].Energy += 10;
                         //Keep Khi's Final Challenge at Max Level always
                         if (observer.controllingCharExtras.CharIndex == BHCharSelect.KHAI_INDEX)

@@ -187,8 +187,8 @@ namespace BattleHighSB
             DrawFighterShadows(ref sb);
             DrawFighter(ref sb, gameTime, fighters[0]);
 
-            // The final effects are drawn only while activateSuper equals 255.
-            if (activateSuper == 255)
+            // The final effects are drawn only while activateSuper equals BYTE_NORMAL.
+            if (activateSuper == BYTE_NORMAL)
             {
                 DrawFinalEffects(ref sb);
             }
@@ -287,7 +287,7 @@ namespace BattleHighSB
         public override void KeepInBounds(BHFighterBase fighter)
         {
             // Landing height is reset every call. The branches below may raise it to the car roof.
-            fighter.LANDING_Y = 324;
+            fighter.LANDING_Y = BHFighterBase.MAIN_LANGING_Y;
             if (fighter.FighterIndex == 0 || playerNumber == 2)
             {
                 if (fighter.Position.X < stageMiddle - 270)

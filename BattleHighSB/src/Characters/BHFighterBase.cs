@@ -392,7 +392,7 @@ namespace BattleHighSB.Characters
             this.game = game;
             this.parameters = parameters;
             this.spriteSheet = spriteSheet;
-            this.health = 1000;
+            this.health = Max_Health;
             
             this.fsm = new BHFiniteStateMachine(parameters.Name, this);
             this.extraParameters = extras;
@@ -517,8 +517,8 @@ namespace BattleHighSB.Characters
                 UpdateAnimation(elapsedSeconds);
             }
 
-            // State 201 is excluded from opening the pause menu.
-            if(input.Super.CheckGamePadPress(Buttons.Start) && Match.State != 201)
+            // The round outro is excluded from opening the pause menu.
+            if(input.Super.CheckGamePadPress(Buttons.Start) && Match.State != BHMatch.STATE_ROUND_OUTRO)
             {
                 BHMatch.pause = true;
                 BHPauseMenu.Activate(game, extraParameters.CharIndex, input.Super);
@@ -2817,7 +2817,7 @@ namespace BattleHighSB.Characters
             animRate = rate;
             friction = 0.0f;
             PlayAnimation(retreatAnimation);
-            nextState = -1;
+            nextState = STATE_EMPTY;
             speed.X = side * parameters.RetreatSpeed;
             canAttack = true;
             blockState = 2;
@@ -2828,7 +2828,7 @@ namespace BattleHighSB.Characters
             animRate = rate;
             friction = 0.0f;
             PlayAnimation(advanceAnimation);
-            nextState = -1;
+            nextState = STATE_EMPTY;
             speed.X = side * parameters.AdvanceSpeed;
             canAttack = true;
         }

@@ -72,8 +72,8 @@ namespace BattleHighSB.Menu
             // top row, third column. Mai at 7 and H.W. at 9 are bottom row.
             charLists[0] = new BHMenuList(new int[][]
             {
-                new int[]{8, 0, 1, 5},
-                new int[]{7, 9, 6, 4}
+                new int[]{KHAI_INDEX, JIRO_INDEX, SHINJI_INDEX, RYKEN_INDEX},
+                new int[]{MAI_INDEX, HW_INDEX, ARVID_INDEX, BRYAN_INDEX}
             }, true, 1, 1);
             switch (modeType)
             {

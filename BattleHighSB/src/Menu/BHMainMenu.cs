@@ -298,7 +298,7 @@ namespace BattleHighSB.Menu
                     CenterColor.R = 128; CenterColor.B = 32; CenterColor.G = 0;
                 }
                 // Rows showing strip 4 flicker while the journal has a new entry.
-                if (BHJournal.newEntry && modeList.GetColRow(i, 0) == 4)
+                if (BHJournal.newEntry && modeList.GetColRow(i, 0) == (int)BHModeType.Journal)
                 {
                     flicker += 16;
                     // Only the selected row has equal R and G here, since unselected rows are set

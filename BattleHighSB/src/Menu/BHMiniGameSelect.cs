@@ -262,21 +262,21 @@ namespace BattleHighSB.Menu
             // Ids other than 110, 111 and 112 leave the title and text empty.
             switch (choice)
             {
-                case 110:
+                case (int)BHModeType.ExCar:
                     {
                         display = "Shop Smash";
                         desc += "Shop class just got a lot more brutal!\nDestroy the car in under 45 seconds!";
                         desc += "\n1 to 2 Players";
                     }
                     break;
-                case 111:
+                case (int)BHModeType.ExVolley:
                     {
                         display = "Tether-Barrel";
                         desc += "Push the barrel back and forth with attacks!\nWhoever destroys the barrel wins!";
                         desc += "\n2 Players Only";
                     }
                     break;
-                case 112:
+                case (int)BHModeType.ExBall:
                     {
                         display = "Bash Ball";
                         desc += "Now is not the time to dodge!\nAttack incoming projectiles or just simply get out of the way!";

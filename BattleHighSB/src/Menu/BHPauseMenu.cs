@@ -95,21 +95,21 @@ namespace BattleHighSB.Menu
                 {
                     case BHModeType.Challenge:
                         nums = new int[][]{
-                        new int[]{0}, new int[]{1}, new int[]{2}, new int[]{3}, new int[]{9}, new int[]{8}, new int[]{4}, new int[]{5} };
+                        new int[]{CHOICE_SFX_ADJUST}, new int[]{CHOICE_BGM_ADJUST}, new int[]{CHOICE_COMMAND}, new int[]{CHOICE_BUTTON}, new int[]{CHOICE_PRE_CHAL}, new int[]{CHOICE_NXT_CHAL}, new int[]{CHOICE_CHAR}, new int[]{CHOICE_MAIN} };
                         break;
                     case BHModeType.Training:
                         nums = new int[][]{
-                        new int[]{0}, new int[]{1}, new int[]{2}, new int[]{3}, new int[]{6}, new int[]{7}, new int[]{4}, new int[]{5} };
+                        new int[]{CHOICE_SFX_ADJUST}, new int[]{CHOICE_BGM_ADJUST}, new int[]{CHOICE_COMMAND}, new int[]{CHOICE_BUTTON}, new int[]{CHOICE_DISP_INPUT}, new int[]{CHOICE_DISP_COLL}, new int[]{CHOICE_CHAR}, new int[]{CHOICE_MAIN} };
                         break;
                     default:
                         nums = new int[][]{
-                        new int[]{0}, new int[]{1}, new int[]{2}, new int[]{3}, new int[]{4}, new int[]{5} };
+                        new int[]{CHOICE_SFX_ADJUST}, new int[]{CHOICE_BGM_ADJUST}, new int[]{CHOICE_COMMAND}, new int[]{CHOICE_BUTTON}, new int[]{CHOICE_CHAR}, new int[]{CHOICE_MAIN} };
                         break;
                 }
             }
             else
                 nums = new int[][]{
-                    new int[]{0}, new int[]{1}, new int[]{2}, new int[]{3}, new int[]{6}, new int[]{7}, new int[]{4}, new int[]{5} };
+                    new int[]{CHOICE_SFX_ADJUST}, new int[]{CHOICE_BGM_ADJUST}, new int[]{CHOICE_COMMAND}, new int[]{CHOICE_BUTTON}, new int[]{CHOICE_DISP_INPUT}, new int[]{CHOICE_DISP_COLL}, new int[]{CHOICE_CHAR}, new int[]{CHOICE_MAIN} };
 
             list = new BHMenuList(nums, true);
         }

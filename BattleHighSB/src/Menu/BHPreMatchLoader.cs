@@ -71,8 +71,8 @@ namespace BattleHighSB.Menu
             // Bottom-left origin; the portrait starts one width off the left edge and slides to x
             // 0.
             _p1Origin = new Vector2(0, _p1Texture.Height);
-            _p1Position = new Vector2(-_p1Texture.Width, 720f);
-            _p1Goal = new Vector2(0, 720);
+            _p1Position = new Vector2(-_p1Texture.Width, BHRoot.RECT_GAME_WINDOW.Height);
+            _p1Goal = new Vector2(0, BHRoot.RECT_GAME_WINDOW.Height);
 
             ThreadStart loadFunc = new ThreadStart(LoadFuncForThread);
             loadThread = new Thread(loadFunc);
@@ -266,8 +266,8 @@ namespace BattleHighSB.Menu
             // Bottom-right origin, drawn flipped; it starts one width past x 1280 and slides left
             // to the edge.
             _p2Origin = new Vector2(_p2Texture.Width, _p2Texture.Height);
-            _p2Position = new Vector2(1280 + _p2Texture.Width, 720f);
-            _p2Goal = new Vector2(1280, 720);
+            _p2Position = new Vector2(BHRoot.RECT_GAME_WINDOW.Width + _p2Texture.Width, BHRoot.RECT_GAME_WINDOW.Height);
+            _p2Goal = new Vector2(BHRoot.RECT_GAME_WINDOW.Width, BHRoot.RECT_GAME_WINDOW.Height);
 
             if (modeType == BHModeType.Arcade)
             {

@@ -424,7 +424,7 @@ namespace BattleHighSB.Characters.Individual
             // progressThrow makes sure the side and speed flip happens only once per back throw.
             // Without it, the flip would repeat on every update while the opponent stays in state
             // 123, making the opponent turn back and forth.
-            if (this.opponent.fsm.State == 123 && this.fsm.State == 161 && this.progressThrow == 0)
+            if (this.opponent.fsm.State == STATE_HIT_FALL && this.fsm.State == STATE_THROW_BACK && this.progressThrow == 0)
             {
                 this.opponent.Side *= -1;
                 this.opponent.speed.X *= -1f;
@@ -505,7 +505,7 @@ namespace BattleHighSB.Characters.Individual
                         this.speed.X = 0f;
                         this.speed.Y = 0f;
                         this.Position.Y = LANDING_Y;
-                        fsm.ChangeState(100);
+                        fsm.ChangeState(STATE_IDLE);
                         Match.ParticleSystem.AddAction(CreateDustParticles);
                         return;
                     }
@@ -536,7 +536,7 @@ namespace BattleHighSB.Characters.Individual
                 {
                     this.grounded = 0;
                     this.Position.Y = LANDING_Y;
-                    fsm.ChangeState(100);
+                    fsm.ChangeState(STATE_IDLE);
                     return;
                 }
             }
@@ -567,7 +567,7 @@ namespace BattleHighSB.Characters.Individual
                     this.speed.X = 0f;
                     this.speed.Y = 0f;
                     this.Position.Y = LANDING_Y;
-                    fsm.ChangeState(100);
+                    fsm.ChangeState(STATE_IDLE);
                     Match.ParticleSystem.AddAction(CreateDustParticles);
                     return;
                 }
@@ -609,7 +609,7 @@ namespace BattleHighSB.Characters.Individual
 
                     // Opponents in the launch or fall states (122 or 147) are made hittable again
                     // so the scream can keep juggling them.
-                    if(this.opponent.fsm.State == 122 || this.opponent.fsm.State == 147)
+                    if(this.opponent.fsm.State == STATE_HIT_LAUNCHED || this.opponent.fsm.State == STATE_FALLING)
                         this.opponent.canBeHit = true;
                 }
                 return;
@@ -619,7 +619,7 @@ namespace BattleHighSB.Characters.Individual
             {
                 if (this.animTime == 0)
                 {
-                    if (this.opponent.fsm.State == 122 || this.opponent.fsm.State == 147)
+                    if (this.opponent.fsm.State == STATE_HIT_LAUNCHED || this.opponent.fsm.State == STATE_FALLING)
                         this.opponent.canBeHit = true;
 
                     this.projSuper.checkAttack = true;
@@ -629,7 +629,7 @@ namespace BattleHighSB.Characters.Individual
                     // 21. That is about 21 hit checks, or roughly ten and a half animation loops.
                     if (this.progressSuper > 21)
                     {
-                        fsm.ChangeState(100);
+                        fsm.ChangeState(STATE_IDLE);
                         this.projSuper.Destroy();
                     }
                 }
@@ -646,7 +646,7 @@ namespace BattleHighSB.Characters.Individual
         }
         public void EnterSuperScreamIntro(string anim, float rate, int nextState)
         {
-            if (this.opponent.fsm.State == 147 || this.opponent.fsm.State == 122)
+            if (this.opponent.fsm.State == STATE_FALLING || this.opponent.fsm.State == STATE_HIT_LAUNCHED)
             {
                 this.opponent.canBeHit = true;
                 // Against a launched or falling opponent, the intro plays at rate 3 instead of

@@ -243,8 +243,8 @@ namespace BattleHighSB.Characters.Individual
 			// From frame 8 the slammed opponent is forced into 146 once. The state check stops the
 			// change from repeating every frame, and the base update runs only when no change is
 			// made.
-			if (fsm.State == STATE_SLAM_THROW && animCurrentFrame >= 8 && opponent.fsm.State != 146)
-				opponent.fsm.ChangeState(146);
+			if (fsm.State == STATE_SLAM_THROW && animCurrentFrame >= 8 && opponent.fsm.State != STATE_FALL_LAND)
+				opponent.fsm.ChangeState(STATE_FALL_LAND);
 			else
 				base.UpdateThrow(index);
 		}
@@ -260,7 +260,7 @@ namespace BattleHighSB.Characters.Individual
 			{
 				if (animCurrentFrame >= 20)
 				{
-					opponent.fsm.ChangeState(146);
+					opponent.fsm.ChangeState(STATE_FALL_LAND);
 					progressFrontThrow = 1;
 				}
 				else
@@ -290,7 +290,7 @@ namespace BattleHighSB.Characters.Individual
 		public void UpdateSuperAttack(BHAttackParameters[] atks)
 		{
 			// prevent fall attacks from juggling
-			if (opponent.fsm.State == 147 || opponent.fsm.State == 122)
+			if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
 			{
 				opponent.canBeHit = true;
 			}
@@ -337,7 +337,7 @@ namespace BattleHighSB.Characters.Individual
 					attackState = 0;
 
 					// prevent fall attacks from juggling
-					if (opponent.fsm.State == 122 || opponent.fsm.State == 147)
+					if (opponent.fsm.State == STATE_HIT_LAUNCHED || opponent.fsm.State == STATE_FALLING)
 					{
 						opponent.canBeHit = true;
 					}
@@ -353,7 +353,7 @@ namespace BattleHighSB.Characters.Individual
 					attackState = 0;
 
 					// prevent fall attacks from juggling
-					if (opponent.fsm.State == 122 || opponent.fsm.State == 147)
+					if (opponent.fsm.State == STATE_HIT_LAUNCHED || opponent.fsm.State == STATE_FALLING)
 					{
 						opponent.canBeHit = true;
 					}
@@ -365,7 +365,7 @@ namespace BattleHighSB.Characters.Individual
 				progressSuper++;
 
 				// prevent fall attacks from juggling
-				if (opponent.fsm.State == 122 || opponent.fsm.State == 147)
+				if (opponent.fsm.State == STATE_HIT_LAUNCHED || opponent.fsm.State == STATE_FALLING)
 				{
 					opponent.canBeHit = true;
 				}

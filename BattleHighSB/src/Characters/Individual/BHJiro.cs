@@ -240,7 +240,7 @@ namespace BattleHighSB.Characters.Individual
 				);
 
             fsm.AddState(
-               180,
+               STATE_COUNTER_ENTER,
                "EnterCounter",
                new Object[] {
 					"jiro_counter_charge",
@@ -255,7 +255,7 @@ namespace BattleHighSB.Characters.Individual
 				});
 
             fsm.AddState(
-                181,
+                STATE_COUNTER_PARRY,
                 "EnterParry",
                 new Object[] { "jiro_counter_parry", 3.0f },
                 "ExitParry",
@@ -264,13 +264,13 @@ namespace BattleHighSB.Characters.Individual
                 null);
 
             fsm.AddState(
-               182,
+               STATE_COUNTER_ATTACK,
                "EnterAttack",
                new Object[] { "jiro_counter_punch", 2.0f, 100 },
                "ExitCounterAttack",
                null,
                "UpdateAttack",
-               new Object[] { Parameters.GetAttackIndex(182) });
+               new Object[] { Parameters.GetAttackIndex(STATE_COUNTER_ATTACK) });
 
 			base.BuildFSM();
 		}
@@ -322,7 +322,7 @@ namespace BattleHighSB.Characters.Individual
 		/// </summary>
 		public override bool CheckForParry()
 		{
-			fsm.ChangeState(180);
+			fsm.ChangeState(STATE_COUNTER_ENTER);
 			return true;
 		}
 
@@ -525,7 +525,7 @@ namespace BattleHighSB.Characters.Individual
 			// juggleCount is cleared by ResetComboCounter, Reset and dashes.
 			if (juggleCount < 2)
 			{
-				if (opponent.fsm.State == 147 || opponent.fsm.State == 122)
+				if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
 				{
 					opponent.canBeHit = true;
 					juggleCount++;
@@ -552,7 +552,7 @@ namespace BattleHighSB.Characters.Individual
 			SideCheck();
 			PlayAnimation(animation);
 			animRate = rate;
-			nextState = 100;
+			nextState = STATE_IDLE;
 			attackState = 0;
 			#region Begin Shooting the Projectile
 			// Loop through the projectiles and have one start if not active
@@ -861,8 +861,8 @@ namespace BattleHighSB.Characters.Individual
 				switch (fsm.State)
 				{
 					// anti-airs
-					case 1035:
-					case 1036:
+					case STATE_ANTI_AIR_SPIKE_LIGHT:
+					case STATE_ANTI_AIR_SPIKE_HEAVY:
 						ai.opponentState = BHAIOpponentState.AttackAA;
 						break;
 
@@ -873,22 +873,22 @@ namespace BattleHighSB.Characters.Individual
 					case 132:
 					case 133:
 					// anti-ground special
-					case 1032:
-					case 1033:
-					case 1034:
+					case STATE_FORWARD_SMASH_LIGHT:
+					case STATE_FORWARD_SMASH_HEAVY:
+					case STATE_FORWARD_SMASH_FOLLOW_UP:
 						ai.opponentState = BHAIOpponentState.AttackHigh;
 						break;
 
 					// projectile
-					case 1030:
-					case 1031:
+					case STATE_START_PROJECTILE_LIGHT:
+					case STATE_START_PROJECTILE_HEAVY:
 						ai.opponentState = BHAIOpponentState.CreatingProjectile;
 						break;
 
 					// super
-					case 1050:
-					case 1051:
-					case 1052:
+					case STATE_SUPER_INTRO:
+					case STATE_SUPER_APPEAR:
+					case STATE_SUPER_SUCCESS:
 						ai.opponentState = BHAIOpponentState.Throw;
 						break;
 

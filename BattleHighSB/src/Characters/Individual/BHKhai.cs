@@ -344,7 +344,7 @@ namespace BattleHighSB.Characters.Individual
             // States 122 (launch) and 147 (fall) are registered above as the airborne hit states.
             // The opponent is made hittable again there so the super can connect on a falling
             // target.
-            if (opponent.fsm.State == 122 || opponent.fsm.State == 147)
+            if (opponent.fsm.State == STATE_HIT_LAUNCHED || opponent.fsm.State == STATE_FALLING)
                 opponent.canBeHit = true;
 
             EnterAttack(anim, rate, nextState);
@@ -575,7 +575,7 @@ namespace BattleHighSB.Characters.Individual
                 // from Khai at 6.5 pixels per tick sideways and 8 upward, under normal gravity.
                 // This runs on the tick after the sixth hit, without waiting for a frame.
                 case 7:
-                    opponent.fsm.ChangeState(123);
+                    opponent.fsm.ChangeState(STATE_HIT_FALL);
                     opponent.grounded = 3;
                     opponent.speed.X = (opponent.Side * 6.5f);
                     opponent.speed.Y = -8;
@@ -603,10 +603,10 @@ namespace BattleHighSB.Characters.Individual
         {
             // The throw only drives the victim while they are actually in the being-thrown state
             // 170. Frame 12 then drops them into the fall-back state 123.
-            if (opponent.fsm.State == 170)
+            if (opponent.fsm.State == STATE_BEING_THROWN)
             {
                 opponent.UpdateBeingThrown(index);
-                if (animCurrentFrame == 12) opponent.fsm.ChangeState(123);
+                if (animCurrentFrame == 12) opponent.fsm.ChangeState(STATE_HIT_FALL);
             }
         }
 
@@ -689,7 +689,7 @@ namespace BattleHighSB.Characters.Individual
         {
             // As in EnterSuperAttack, an opponent in the launch (122) or fall (147) state is made
             // hittable again, so the second knee can juggle.
-            if (opponent.fsm.State == 147 || opponent.fsm.State == 122)
+            if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
                 opponent.canBeHit = true;
 
             friction = 0;
@@ -754,7 +754,7 @@ namespace BattleHighSB.Characters.Individual
 
                 // The opponent must enter the being-thrown state 170 before Khai switches, because
                 // EnterSuperAttackSuccess then moves and freezes them.
-                opponent.fsm.ChangeState(170);
+                opponent.fsm.ChangeState(STATE_BEING_THROWN);
                 fsm.ChangeState(STATE_SUPER_COMBO);
             }
         }
@@ -1060,12 +1060,12 @@ namespace BattleHighSB.Characters.Individual
                     case 127:
                     // The heavy knee counts as a high attack, while the light knee is grouped with
                     // the uppercuts as an anti-air attack.
-                    case 2001:
-                    case 2002:
+                    case STATE_JUMP_KNEE_ONE_HEAVY:
+                    case STATE_JUMP_KNEE_TWO:
                     case 132:
                     case 133:
-                    case 2030:
-                    case 2031:
+                    case STATE_SUPER_INTRO:
+                    case STATE_SUPER_COMBO:
                         ai.opponentState = BHAIOpponentState.AttackHigh;
                         break;
                     // AttackLow

@@ -314,7 +314,7 @@ namespace BattleHighSB.Characters.Individual
 
             fsm.AddState(STATE_THROW_FORWARD, "EnterThrow", new object[] { "crys_throw_front", "jiro_throw_front_fall", STATE_FALL_LAND, 2f }, "ExitThrow", new object[] { 50f, STATE_FALL_LAND }, "UpdateThrow", new object[] { STATE_THROW_FORWARD });
             fsm.AddState(STATE_THROW_BACK, "EnterThrow", new object[] { "crys_throw_back", "jiro_throw_back_fall", STATE_FALL_LAND, 2f }, "ExitThrow", new object[] { 50f, STATE_FALL_LAND }, "UpdateThrow", new object[] { STATE_THROW_BACK });
-            fsm.AddState(170, "EnterBeingThrown", null, "ExitBeingThrown", null, "", null);
+            fsm.AddState(STATE_BEING_THROWN, "EnterBeingThrown", null, "ExitBeingThrown", null, "", null);
 
 
             //end states

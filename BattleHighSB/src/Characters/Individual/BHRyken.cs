@@ -195,7 +195,7 @@ namespace BattleHighSB.Characters.Individual
 
         public void UpdateBackThrow()
         {
-            base.UpdateThrow(161);
+            base.UpdateThrow(STATE_THROW_BACK);
         }
 
         public override void EnterIntAdvanceDash(string forwardDashAnimation, float rate)
@@ -363,7 +363,7 @@ namespace BattleHighSB.Characters.Individual
                         // 90 pixels to the facing side of topLeft and 25 below it.
                         if (animCurrentFrame >= 4)
                         {
-                            if (opponent.fsm.State == 147 || opponent.fsm.State == 122)
+                            if (opponent.fsm.State == STATE_FALLING || opponent.fsm.State == STATE_HIT_LAUNCHED)
                             {
                                 // teslaJuggle lets a falling or launched opponent (states 147 or
                                 // 122) be made hittable again only once per combo. It is cleared
@@ -422,7 +422,7 @@ namespace BattleHighSB.Characters.Individual
             UpdateAttack(atk);
             // During either rush a launched or falling opponent stays hittable, with no
             // once-per-combo limit like the anti-air has.
-            if (opponent.fsm.State == 122 || opponent.fsm.State == 147)
+            if (opponent.fsm.State == STATE_HIT_LAUNCHED || opponent.fsm.State == STATE_FALLING)
             {
                 opponent.canBeHit = true;
             } 
@@ -733,14 +733,14 @@ namespace BattleHighSB.Characters.Individual
                     case 127:
                     case 132:
                     case 133:
-                    case 4010:
-                    case 4011:
-                    case 4020:
-                    case 4021:
+                    case STATE_EXTEND_LIGHT:
+                    case STATE_EXTEND_HEAVY:
+                    case STATE_RUSH_LIGHT:
+                    case STATE_RUSH_HEAVY:
                         ai.opponentState = BHAIOpponentState.AttackHigh;
                         return;
-                    case 4000:
-                    case 4001:
+                    case STATE_ANTI_AIR_LIGHT:
+                    case STATE_ANTI_AIR_HEAVY:
                         ai.opponentState = BHAIOpponentState.AttackAA;
                         return;
                     case 126:
@@ -748,12 +748,12 @@ namespace BattleHighSB.Characters.Individual
                     case 135:
                         ai.opponentState = BHAIOpponentState.AttackLow;
                         return;
-                    case 4030:
-                    case 4040:
+                    case STATE_DEFLECT:
+                    case STATE_ABSORB:
                         ai.opponentState = BHAIOpponentState.CreatingProjectile;
                         return;
-                    case 4500:
-                    case 4501:
+                    case STATE_SUPER_THROW_ATTEMPT:
+                    case STATE_SUPER_THROW_SUCCESS:
                         ai.opponentState = BHAIOpponentState.Throw;
                         return;
                     default:
