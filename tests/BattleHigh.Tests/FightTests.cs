@@ -518,6 +518,49 @@ namespace BattleHigh.Tests
         }
 
         [Fact]
+        public void KhaisSuperHoldsAFighterGrabbedInTheAirThroughTheComboToTheKO()
+        {
+            using (GameRun run = Fight.ToMainMenu(trial: false))
+            {
+                BHMatch match = Fight.Versus(run, BHCharSelect.HW_INDEX, BHCharSelect.KHAI_INDEX);
+                BHFighterBase hw = Fight.Fighters(match)[0];
+                BHFighterBase khai = Fight.Fighters(match)[1];
+                Fight.Approach(run, PlayerIndex.Two, khai, 150);
+                khai.Energy = BHFighterBase.Max_Energy;
+
+                // Khai faces left: down, back, down, forward and light kick. H.W. jumps as the
+                // lunge starts, so the super connects in the air.
+                Fight.Motion(run, PlayerIndex.Two, new[] { Buttons.DPadDown }, new[] { Buttons.DPadRight },
+                    new[] { Buttons.DPadDown }, new[] { Buttons.DPadLeft, Buttons.A });
+                run.StepUntil(() => khai.CurrentState == 2030, 60);
+                bool airborne = false;
+                for (int i = 0; i < 300 && khai.CurrentState == 2030; i++)
+                {
+                    if (khai.animCurrentFrame >= 5) Pad.Hold(PlayerIndex.One, Buttons.DPadUp);
+                    airborne = hw.grounded == 0;
+                    run.Step(1);
+                }
+                Pad.Release(PlayerIndex.One);
+                Assert.Equal(2031, khai.CurrentState);
+                Assert.True(airborne);
+
+                // Seven hits of 48 take the last health: H.W. is held in 170 through all of them,
+                // then launched into the KO fall, and the round goes to Khai.
+                hw.Health = 7 * 48;
+                int hits = 0;
+                for (float health = hw.Health; health > 0; run.Step(1))
+                {
+                    Assert.Equal(170, hw.CurrentState);
+                    hits += hw.Health < health ? 1 : 0;
+                    health = hw.Health;
+                }
+                Assert.Equal(7, hits);
+                run.StepUntil(() => hw.CurrentState == 123, 60);
+                run.StepUntil(() => khai.Wins == 1, 900);
+            }
+        }
+
+        [Fact]
         public void ProjectilesShowNoHitBoxOutsideTheCollisionView()
         {
             using (GameRun run = Fight.ToMainMenu(trial: false))

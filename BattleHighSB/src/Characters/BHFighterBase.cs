@@ -325,7 +325,7 @@ namespace BattleHighSB.Characters
         private int fighterIndex;
         public int FighterIndex { get { return fighterIndex; } }
 
-        protected int nextState = STATE_EMPTY;
+        public int nextState = STATE_EMPTY;
 
         private SpriteEffects mirror = SpriteEffects.FlipHorizontally;
         public SpriteEffects Mirror { get { return mirror; } }

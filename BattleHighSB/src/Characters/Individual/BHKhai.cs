@@ -395,6 +395,9 @@ namespace BattleHighSB.Characters.Individual
             // gives Khai grounded = 1 back. The opponent's value is set again when they are
             // launched in case 7.
             opponent.grounded = 3;
+            // As a throw hands its victim a next state, the opponent holds the last frame of the
+            // hit animation, so they stay in state 170 until case 7 launches them.
+            opponent.nextState = STATE_FREEZE;
 
             // The opponent is pulled onto Khai's height so the combo plays on one line even if
             // they were hit in the air.
