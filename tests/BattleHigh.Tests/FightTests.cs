@@ -548,9 +548,11 @@ namespace BattleHigh.Tests
                 // then launched into the KO fall, and the round goes to Khai.
                 hw.Health = 7 * 48;
                 int hits = 0;
-                for (float health = hw.Health; health > 0; run.Step(1))
+                float health = hw.Health;
+                for (int i = 0; i < 600 && health > 0; i++)
                 {
                     Assert.Equal(170, hw.CurrentState);
+                    run.Step(1);
                     hits += hw.Health < health ? 1 : 0;
                     health = hw.Health;
                 }
